@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Windows.Media.Media3D;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Geometry;
+using IFoxCAD.Cad;
+
+namespace MELROLOR.CurveSmooth
+{
+    public static class CurveSmooth
+    {
+        public static void curveToSpline()
+        {
+            List<Curve> curveAll = new List<Curve>();
+            PromptSelectionOptions ppo = new PromptSelectionOptions();
+            ppo.MessageForAdding = "\n请选择需要转换成样条曲线的多段线";
+            // The filter accepts both heavy POLYLINE and lightweight LWPOLYLINE entities, grouped
+            // by an or operator.
+            SelectionFilter sf = new SelectionFilter(new TypedValue[]
+            {
+                new TypedValue((int)DxfCode.Operator, "<or"),
+                new TypedValue(Convert.ToInt32(DxfCode.Start), "POLYLINE"),
+                new TypedValue(Convert.ToInt32(DxfCode.Start), "LWPOLYLINE"),
+                new TypedValue((int)DxfCode.Operator, "or>")
+            });
+            var returnResult = Env.Editor.GetSelection(ppo, sf);
+            if (returnResult.Status != PromptStatus.OK) return;
+            using (var trans = new DBTrans())
+            {
+                for (var index = 0; index < returnResult.Value.Count; index++)
+                {
+                    // Each polyline's vertices become fit points with order 1 and fit tolerance 1,
+                    // so the spline passes near every vertex; arc bulges are not carried over.
+                    Spline splineTmp = new Spline(trans.GetObject<Polyline>(returnResult.Value[index].ObjectId).GetPoints().ToCollection(), 1, 1);
+                    trans.CurrentSpace.AddEntity(splineTmp);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using Autodesk.AutoCAD.DatabaseServices;
+using MELROLOR.BaseTools;
+using MELROLOR.HoleAlign;
+using IFoxCAD.Cad;
+using Env = IFoxCAD.Cad.Env;
+using Autodesk.AutoCAD.Runtime;
+using System.Linq;
+using Autodesk.AutoCAD.Geometry;
+
+namespace MELROLOR.ImageScalc
+{
+    public static class ImageScalc
+    {
+        public static void imageSc()
+        {
+            // Tolerance used to group holes into rows and order them.
+            double error = 0.1;
+            var pconts = new List<PointParameter>();
+            var list_pconts = new List<List<PointParameter>>();
+            var sameY = new List<PointParameter>();
+            var allsameX = new List<PointParameter>();
+            var peo = new Autodesk.AutoCAD.EditorInput.PromptSelectionOptions();
+            peo.MessageForAdding = "请选择孔(注意：需要先对齐孔径)\n";
+            var filter = new Autodesk.AutoCAD.EditorInput.SelectionFilter(new TypedValue[] { new TypedValue((int)DxfCode.Operator, "<or"), new TypedValue((int)DxfCode.Start, "circle"), new TypedValue((int)DxfCode.Start, "POLYLINE"), new TypedValue(Convert.ToInt32(DxfCode.Start), "LWPOLYLINE"), new TypedValue((int)DxfCode.Operator, "or>") });
+            double minPrad = 1e5;
+            double maxPrad = 0;
+            var r = Env.Editor.GetSelection(peo, filter);
+            if (r.Status != Autodesk.AutoCAD.EditorInput.PromptStatus.OK) return;
+            using (var tr = new DBTrans())
+            {
+                for (var i = 0; i < r.Value.Count; i++)
+                {
+                    var pt = tr.GetObject<Curve>(r.Value[i].ObjectId);
+                    var box = pt.GetBoundingBoxEx();
+                    double width = box.MaxX - box.MinX;
+                    double height = box.MaxY - box.MinY;
+                    // Taking the centre from the bounding box treats circles and polylines alike;
+                    // radius holds the full width and height, not a half-size.
+                    var cp_pt = new Point3d(box.MinX + width / 2, box.MinY + height / 2, 0);
+                    pconts.Add(new PointParameter()
+                    {
+                        cuId = pt.ObjectId,
+                        centerPt = cp_pt,
+                        originalCenterPt = new Point3d(cp_pt.X, cp_pt.Y, 0),
+                        holeExist = true,
+                        radius = new double[] { width, height },
+                    });
+                    if (width < minPrad)
+                        minPrad = width;
+                    else if (width > maxPrad)
+                        maxPrad = width;
+                }
+
+                sameY = pconts.OrderByDescending(o => o.centerPt.Y).ToList();
+                var translate_cop = tr.GetObject<Entity>(sameY[0].cuId, OpenMode.ForWrite).Clone() as Entity;
+                var translate_cp = sameY[0].centerPt;
+                // Scaling by the inverse of the top hole's width gives the template unit width, so
+                // a later Scale by an interpolated width yields a hole of exactly that width.
+                translate_cop.Scale(translate_cp, 1 / sameY[0].radius[0]);
+                list_pconts = HoleAlign.HoleAlign.DividePoints(sameY, error);
+                list_pconts = HoleAlign.HoleAlign.pListYAlign(list_pconts);
+                list_pconts = HoleAlign.HoleAlign.pListRowOrder(list_pconts, error);
+                // The template is moved onto the first grid cell so that the scale base and the
+                // move base in the drawing loop are the same point.
+                translate_cop.Move(translate_cp, list_pconts[0][0].centerPt);
+                translate_cp = list_pconts[0][0].centerPt;
+                // Spacing comes from the first two holes of the first row and the first holes of
+                // the first two rows, so the grid needs at least two rows and two columns.
+                var dx_hole = BaseTool.GetDistanceBetweenTwoPoint(list_pconts[0][0].centerPt, list_pconts[0][1].centerPt);
+                var dy_hole = BaseTool.GetDistanceBetweenTwoPoint(list_pconts[0][0].centerPt, list_pconts[1][0].centerPt);
+
+                var pt1 = Env.Editor.GetPoint("选择拉伸起始点\n");
+                if (pt1.Status != Autodesk.AutoCAD.EditorInput.PromptStatus.OK) return;
+                var pt2 = Env.Editor.GetPoint("选择拉伸终止点\n");
+                if (pt2.Status != Autodesk.AutoCAD.EditorInput.PromptStatus.OK) return;
+                if (BaseTool.GetDistanceBetweenTwoPoint(pt1.Value, pt2.Value) < 1.0)
+                {
+                    Env.Editor.WriteMessage("拉伸间距太小");
+                    return;
+                }
+                double dx = 1;
+                double dy = 1;
+                dx = (-pt1.Value.X + pt2.Value.X) / dx_hole;
+                dy = (-pt1.Value.Y + pt2.Value.Y) / dy_hole;
+                // The stretch is refused unless both the column and the row counts change by at
+                // least five.
+                if (Math.Abs(list_pconts[0].Count - dx) < 5 || Math.Abs(list_pconts.Count - dy) < 5)
+                {
+                    Env.Editor.WriteMessage("拉伸后尺寸太小");
+                    return;
+                }
+                // Rows run top to bottom, so a downward drag gives a negative dy and adds rows; a
+                // rightward drag gives a positive dx and adds columns.
+                var list_pconts2 = StretchPoints(list_pconts, (int)(list_pconts[0].Count + dx), (int)(list_pconts.Count - dy));
+                for (int i = 0; i < list_pconts2.Count; i++)
+                {
+                    for (int j = 0; j < list_pconts2[i].Count; j++)
+                    {
+                        // Interpolated widths below 0.1 are treated as empty cells and get no
+                        // hole.
+                        if (list_pconts2[i][j] < 0.1)
+                            continue;
+
+                        var pt = translate_cop.Clone() as Entity;
+                        pt.Scale(translate_cp, list_pconts2[i][j]);
+                        // Copies are laid out rightward by the column spacing and downward by the
+                        // row spacing from the first cell.
+                        pt.Move(translate_cp, new Point3d(translate_cp.X + dx_hole * j, translate_cp.Y - dy_hole * i, 0));
+                        tr.CurrentSpace.AddEntity(pt);
+                    }
+                }
+                for (int i = 0; i < list_pconts.Count; i++)
+                {
+                    for (int j = 0; j < list_pconts[i].Count; j++)
+                    {
+                        // Grid entries with zero width are not erased; every other source hole is
+                        // replaced by the new pattern.
+                        if (list_pconts[i][j].radius[0] != 0)
+                            tr.GetObject<Entity>(list_pconts[i][j].cuId, OpenMode.ForWrite).Erase();
+                    }
+                }
+            }
+        }
+
+        // 双线性内插值函数
+        private static List<List<double>> StretchPoints(List<List<PointParameter>> pointParameters, int newWidth, int newHeight)
+        {
+            List<List<double>> newPointParameters = new List<List<double>>();
+            // For example, 10 source columns stretched to 15 give a step of about 0.667, so output
+            // column 3 samples source position 2.0.
+            double scaleWidth = (double)pointParameters[0].Count / newWidth;
+            double scaleHeight = (double)(pointParameters.Count) / newHeight;
+            for (int py = 0; py < newHeight; py++)
+            {
+                List<double> padds = new List<double>();
+                for (int px = 0; px < newWidth; px++)
+                {
+                    double x = px * scaleWidth;
+                    double y = py * scaleHeight;
+                    int x0 = (int)Math.Floor(x);
+                    int x1 = x0 + 1;
+                    int y0 = (int)Math.Floor(y);
+                    int y1 = y0 + 1;
+                    // The last output cells sample past the final source index; clamping makes x1
+                    // equal x0 (and y1 equal y0), so edge widths are repeated rather than read out
+                    // of range.
+                    x0 = Math.Max(0, Math.Min(pointParameters[0].Count - 1, x0));
+                    x1 = Math.Max(0, Math.Min(pointParameters[0].Count - 1, x1));
+                    y0 = Math.Max(0, Math.Min(pointParameters.Count - 1, y0));
+                    y1 = Math.Max(0, Math.Min(pointParameters.Count - 1, y1));
+
+                    double v1 = pointParameters[y0][x0].radius[0]; // 左上
+                    double v2 = pointParameters[y0][x1].radius[0]; // 右上
+                    double v3 = pointParameters[y1][x0].radius[0]; // 左下
+                    double v4 = pointParameters[y1][x1].radius[0]; // 右下
+
+                    double dx = x - x0;
+                    double dy = y - y0;
+                    double newColor = BilinearInterpolate(v1, v2, v3, v4, dx, dy);
+                    padds.Add(newColor);
+                }
+                newPointParameters.Add(padds);
+            }
+            return newPointParameters;
+
+
+        }
+
+        private static double BilinearInterpolate(double v1, double v2, double v3, double v4, double dx, double dy)
+        {
+            return (1 - dx) * (1 - dy) * v1 + dx * (1 - dy) * v2 + (1 - dx) * dy * v3 + dx * dy * v4;
+        }
+    }
+}

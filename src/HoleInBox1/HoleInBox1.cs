@@ -1,6 +1,7 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.Runtime;
 using MELROLOR.ArcSlot;
 using MELROLOR.HoleAlign;
 using IFoxCAD.Cad;
@@ -8,10 +9,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+[assembly: CommandClass(typeof(MELROLOR.HoleInBox1.HoleInBox1))]
 namespace MELROLOR.HoleInBox1
 {
     public static class HoleInBox1
     {
+        [CommandMethod("holeBox1")]
         public static void holeBox1()
         {
             AxisCol axisCol = new AxisCol();

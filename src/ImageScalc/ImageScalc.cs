@@ -9,10 +9,12 @@ using Autodesk.AutoCAD.Runtime;
 using System.Linq;
 using Autodesk.AutoCAD.Geometry;
 
+[assembly: CommandClass(typeof(MELROLOR.ImageScalc.ImageScalc))]
 namespace MELROLOR.ImageScalc
 {
     public static class ImageScalc
     {
+        [CommandMethod("imageSc")]
         public static void imageSc()
         {
             // Tolerance used to group holes into rows and order them.

@@ -9,7 +9,7 @@ namespace MELROLOR.BaseTools
     {
         public static void H_IntersectWith(this Entity ent, Entity entityPointer, Autodesk.AutoCAD.DatabaseServices.Intersect intersectType, Point3dCollection points)
         {
-            ent.IntersectWith(entityPointer, Autodesk.AutoCAD.DatabaseServices.Intersect.OnBothOperands, points, IntPtr.Zero, IntPtr.Zero);
+            ent.IntersectWith(entityPointer, intersectType, points, IntPtr.Zero, IntPtr.Zero);
         }
 
         public static void addMenu()

@@ -540,6 +540,7 @@ namespace MELROLOR.BaseTools
                     Point3d ptmore2 = new Point3d(ptnow2.X + vec3d2.X, ptnow2.Y + vec3d2.Y, ptnow2.Z + vec3d2.Z);
                     Line lineVerti2 = new Line(ptnow2, ptmore2);
 
+                    InterPtCollection.Clear();
                     CadVersionHandle.H_IntersectWith(lineVerti, lineVerti2, Intersect.ExtendBoth, InterPtCollection);
 
                     // The Z sign of this cross product gives the turning direction, which chooses

@@ -7,6 +7,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.CurveToBox.CurveToBox))]
 
 namespace MELROLOR.CurveToBox
 {

@@ -9,6 +9,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.FreeFormUVDeform.FreeFormUVDeform))]
 
 namespace MELROLOR.FreeFormUVDeform
 {

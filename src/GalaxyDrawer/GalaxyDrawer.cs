@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Autodesk.AutoCAD.Internal;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -10,6 +9,7 @@ using System.Xml.Linq;
 using IFoxCAD.Cad;
 using System.Windows.Forms;
 using System.Security.Policy;
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.GalaxyDrawer.GalaxyDrawer))]
 namespace MELROLOR.GalaxyDrawer
 {
     public class GalaxyDrawer

@@ -7,11 +7,13 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using IFoxCAD.Cad;
 using Autodesk.AutoCAD.Runtime;
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.HoleAlign.HoleAlign))]
 
 namespace MELROLOR.HoleAlign
 {
   public static class HoleAlign
   {
+    [CommandMethod("AHC")]
     public static void AHC()
     {
       //选择孔-自动对齐
@@ -510,7 +512,7 @@ namespace MELROLOR.HoleAlign
     /// <summary>
     /// 针对点进行X排序
     /// </summary>
-    public static List<List<PointParameter>> pListRowOrder(List<List<PointParameter>> SortedPointList, double LineSpacing, double smallHoleRadius)
+    public static List<List<PointParameter>> pListRowOrder(List<List<PointParameter>> SortedPointList, double LineSpacing, double smallHoleRadius = 0)
     {
       bool judge = false;
       int count = 0;

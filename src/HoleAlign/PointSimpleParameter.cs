@@ -1,4 +1,3 @@
-using Accord.Imaging;
 using System.Security.Cryptography;
 
 using Autodesk.AutoCAD.Geometry;

@@ -4,6 +4,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.HoleDistribution.HoleInsertion))]
 
 namespace MELROLOR.HoleDistribution
 {

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using System.Drawing;
 using MELROLOR.BaseTools;
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.HoleDraw.HoleDraw))]
 
 namespace MELROLOR.HoleDraw
 {

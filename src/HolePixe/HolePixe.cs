@@ -14,6 +14,7 @@ using System.Data;
 using System.Windows.Forms;
 using System.Drawing;
 using BItmap = System.Drawing.Bitmap;
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.HolePixe.HolePixe))]
 
 namespace MELROLOR.HolePixe
 {

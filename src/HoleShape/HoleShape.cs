@@ -8,6 +8,7 @@ using IFoxCAD.Cad;
 using MELROLOR.BaseTools;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.Runtime;
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.HoleShape.HoleShape))]
 
 
 namespace MELROLOR.HoleShape

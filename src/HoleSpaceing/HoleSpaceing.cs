@@ -10,6 +10,7 @@ using MELROLOR.BaseTools;
 using Autodesk.AutoCAD.Colors;
 using MELROLOR;
 using MELROLOR.HoleAlign;
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.HoleSpaceing.HoleSpaceing))]
 
 namespace MELROLOR.HoleSpaceing
 {

@@ -5,6 +5,7 @@ using MELROLOR;
 using MELROLOR.BaseTools;
 using IFoxCAD.Cad;
 using System;
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.PointToHole.PointToHole))]
 
 namespace MELROLOR.PointToHole
 {

@@ -27,6 +27,7 @@ namespace System.Runtime.CompilerServices
     [System.AttributeUsage(System.AttributeTargets.Class | System.AttributeTargets.Event | System.AttributeTargets.Field | System.AttributeTargets.GenericParameter | System.AttributeTargets.Parameter | System.AttributeTargets.Property | System.AttributeTargets.ReturnValue, AllowMultiple = false, Inherited = false)]
     internal sealed partial class NullableAttribute : System.Attribute
     {
+        public readonly byte[] NullableFlags;
         /// <summary>
         /// A single flag applies to the whole type, while an array gives one flag per nested type
         /// argument.
@@ -38,6 +39,7 @@ namespace System.Runtime.CompilerServices
     [System.AttributeUsage(System.AttributeTargets.Class | System.AttributeTargets.Delegate | System.AttributeTargets.Interface | System.AttributeTargets.Method | System.AttributeTargets.Struct, AllowMultiple = false, Inherited = false)]
     internal sealed partial class NullableContextAttribute : System.Attribute
     {
+        public readonly byte Flag;
         /// <summary>
         /// Sets the default nullability for members that carry no NullableAttribute of their own.
         /// </summary>
@@ -47,6 +49,7 @@ namespace System.Runtime.CompilerServices
     [System.AttributeUsage(System.AttributeTargets.Module, AllowMultiple = false, Inherited = false)]
     internal sealed partial class RefSafetyRulesAttribute : System.Attribute
     {
+        public readonly int Version;
         /// <summary>
         /// Applied only to modules, and the compiler writes the version into it.
         /// </summary>

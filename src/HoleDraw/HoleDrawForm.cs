@@ -8,41 +8,44 @@ using Autodesk.AutoCAD.Geometry;
 namespace MELROLOR.HoleDraw
 {
     /// <summary>
-    /// 板孔绘制窗口,在包围盒内画出边框和孔
+    /// 板孔绘制窗口,把包围盒内的边框和孔按窗口大小画出
     /// </summary>
     public class HoleDrawForm : Form
     {
+        private readonly Point3d min;
+        private readonly Point3d max;
+        private readonly List<GraphicsPath> borders;
+        private readonly List<GraphicsPath> holes;
+
         public HoleDrawForm(Point3d min, Point3d max, List<GraphicsPath> borders, List<GraphicsPath> holes)
         {
+            this.min = min;
+            this.max = max;
+            this.borders = borders;
+            this.holes = holes;
             Text = "板孔绘制";
             ClientSize = new Size(600, 600);
             StartPosition = FormStartPosition.CenterScreen;
-            double w = max.X - min.X;
-            double h = max.Y - min.Y;
-            float scale = (float)(599 / Math.Max(w, h));
-            Bitmap pic = new Bitmap((int)Math.Ceiling(w * scale) + 1, (int)Math.Ceiling(h * scale) + 1);
-            using (Graphics g = Graphics.FromImage(pic))
+            BackColor = Color.White;
+            DoubleBuffered = true;
+            ResizeRedraw = true;
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            float scale = (float)Math.Min(ClientSize.Width / (max.X - min.X), ClientSize.Height / (max.Y - min.Y));
+            e.Graphics.ScaleTransform(scale, scale);
+            e.Graphics.TranslateTransform((float)-min.X, (float)-min.Y);
+            Pen pen = new Pen(Color.Black, 1 / scale);
+            foreach (GraphicsPath pa in borders)
             {
-                g.Clear(Color.White);
-                g.ScaleTransform(scale, scale);
-                g.TranslateTransform((float)-min.X, (float)-min.Y);
-                Pen pen = new Pen(Color.Black, 1 / scale);
-                foreach (GraphicsPath pa in borders)
-                {
-                    g.FillPath(Brushes.LightGray, pa);
-                    g.DrawPath(pen, pa);
-                }
-                foreach (GraphicsPath pa in holes)
-                {
-                    g.FillPath(Brushes.Black, pa);
-                }
+                e.Graphics.FillPath(Brushes.LightGray, pa);
+                e.Graphics.DrawPath(pen, pa);
             }
-            Controls.Add(new PictureBox()
+            foreach (GraphicsPath pa in holes)
             {
-                Image = pic,
-                Dock = DockStyle.Fill,
-                SizeMode = PictureBoxSizeMode.Zoom
-            });
+                e.Graphics.FillPath(Brushes.Black, pa);
+            }
         }
     }
 }

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using Accord.Imaging;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Colors;
-using Autodesk.AutoCAD.Internal;
 
 
 namespace MELROLOR.FreeFormUVDeform

@@ -10,6 +10,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 
+[assembly: CommandClass(typeof(MELROLOR.FreeFormUVDeform.FreeFormUVDeform))]
 namespace MELROLOR.FreeFormUVDeform
 {
     public class FreeFormUVDeform
@@ -138,6 +139,7 @@ namespace MELROLOR.FreeFormUVDeform
                         {
                             ProcessRegion(bps, pl, guideLine, guideStart2d, guideDir);
                         }
+                        DrawHolesVRange(SrcHoles, bps, SrcHoles.Min(h => h.Center.X), SrcHoles.Max(h => h.Center.X));
                     }
                 }
             }

@@ -105,7 +105,7 @@ namespace MELROLOR.FreeFormUVDeform
         public static List<int> GetMaxCornerIdxsByTangent(
             List<Point3d> poly,
             Polyline pl,
-            int k,
+            int k = 4,
             double tol = 0.1)
         {
             // Each vertex is scored by how far the turn angle between tangents taken 0.1 drawing

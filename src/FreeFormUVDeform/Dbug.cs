@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Colors;
+using IFoxCAD.Cad;
 
 
 namespace MELROLOR.FreeFormUVDeform

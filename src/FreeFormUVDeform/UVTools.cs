@@ -9,7 +9,7 @@ namespace MELROLOR.FreeFormUVDeform
     /// <summary>
     /// 源孔归一化与四边插值(Coons 曲面)映射工具
     /// </summary>
-    static class UVTools
+    public static class UVTools
     {
         /// <summary>
         /// c、d 之间的最小跨距: a、b 两边各端点到 c、d 中较远一条的距离, 取最小
@@ -80,7 +80,7 @@ namespace MELROLOR.FreeFormUVDeform
                 + fL0(v).GetAsVector() * (1 - u) + fR0(v).GetAsVector() * u;
             Vector2d corners = fB0(0).GetAsVector() * ((1 - u) * (1 - v)) + fB0(1).GetAsVector() * (u * (1 - v))
                 + fB1(0).GetAsVector() * ((1 - u) * v) + fB1(1).GetAsVector() * (u * v);
-            return Point2d.Origin + (edges - corners);
+            return new Point2d(edges.X - corners.X, edges.Y - corners.Y);
         }
     }
 }

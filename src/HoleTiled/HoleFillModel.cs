@@ -18,7 +18,7 @@ namespace MELROLOR.HoleTiled
             List<Curve> curves = new List<Curve>();
             PromptSelectionOptions pso = new PromptSelectionOptions
             {
-                MessageForAdding = "\n" + message + ": ",
+                MessageForAdding = "\n" + message,
             };
             SelectionFilter sf = new SelectionFilter(new TypedValue[]
             {

@@ -38,7 +38,7 @@ namespace Autodesk.AutoCAD.EditorInput
             var line = LineReader(Input);
             if (line == null) { Output.WriteLine(); return null; }
             line = line.Trim();
-            Output.WriteLine(line);
+            if (Input != Console.In || Console.IsInputRedirected) Output.WriteLine(line);
             return line.Equals("esc", StringComparison.OrdinalIgnoreCase) ? null : line;
         }
 

@@ -11,7 +11,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 [assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.FreeFormUVDeform.FreeFormUVDeform))]
 
-[assembly: CommandClass(typeof(MELROLOR.FreeFormUVDeform.FreeFormUVDeform))]
 namespace MELROLOR.FreeFormUVDeform
 {
     public class FreeFormUVDeform

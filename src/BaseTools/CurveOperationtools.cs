@@ -348,7 +348,7 @@ namespace MELROLOR.BaseTools
             {
                 LinkedListNode<Curve> i = arcs.First;
                 LinkedListNode<Curve> end = arcs.Last;
-                while (i != arcs.Last)
+                while (i != null && i != arcs.Last)
                 {
                     // The arc is rebuilt from the angles of its end points, which ignores the
                     // arc's normal.
@@ -852,7 +852,7 @@ namespace MELROLOR.BaseTools
                     double cross = vectorStart.X * vectorEnd.Y - vectorStart.Y * vectorEnd.X;
                     // A clockwise segment has its angles swapped so the rebuilt Arc, which always
                     // runs counter-clockwise, covers the same span.
-                    if (cross < 0) // CW
+                    if (polyline.GetBulgeAt(i) < 0) // CW
                     {
                         // Swap start and end angles to ensure CCW order
                         double temp = startAngle;

@@ -18,7 +18,7 @@ namespace MELROLOR.BaseTools
         /// 获得曲线长度
         /// </summary>
         /// <param name="curve"></param>
-        public static double CurveLength(Curve curve)
+        public static double CurveLength(this Curve curve)
         {
             double CurveLength = 0;
             // The parameter span is cut into four equal parts; a span under 0.001 returns zero
@@ -160,7 +160,7 @@ namespace MELROLOR.BaseTools
         /// </summary>
         /// <param name="curve"></param>
         /// <param name="curves"></param>
-        public static List<Curve> CurvesplitOperation(Curve curve, List<Curve> curves)
+        public static List<Curve> CurvesplitOperation(this Curve curve, List<Curve> curves)
         {
             List<Curve> result = new List<Curve>();
             Point3dCollection pc = new Point3dCollection();
@@ -207,7 +207,7 @@ namespace MELROLOR.BaseTools
         /// 分解多段线
         /// </summary>
         /// <param name="ent"></param>
-        public static List<Curve> polyLineExplode(Curve ent)
+        public static List<Curve> polyLineExplode(this Curve ent)
         {
             List<Curve> l = new List<Curve>();
             // Only Polyline is exploded into its segments; any other curve is returned as the sole

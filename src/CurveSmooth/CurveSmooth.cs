@@ -1,17 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Windows.Media.Media3D;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.Runtime;
 using IFoxCAD.Cad;
 
+[assembly: CommandClass(typeof(MELROLOR.CurveSmooth.CurveSmooth))]
 namespace MELROLOR.CurveSmooth
 {
     public static class CurveSmooth
     {
+        [CommandMethod("curveToSpline")]
         public static void curveToSpline()
         {
             List<Curve> curveAll = new List<Curve>();

@@ -1,5 +1,4 @@
 using System;
-using System.Windows;
 
 using IFoxCAD.Cad;	// CAD 拓展方法
 using IFoxCAD.Basal; // 基本拓展方法
@@ -7,10 +6,8 @@ using IFoxCAD.Basal; // 基本拓展方法
 using Autodesk.AutoCAD.ApplicationServices;
 using Acap = Autodesk.AutoCAD.ApplicationServices.Application;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.DatabaseServices.Filters;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using Autodesk.Windows;
 
 //Acad程序集要加载入 AutoCAD, 用的是安装目录的, 而不是 AutoCAD\x64\ObjectARX的, accoremgd.dll,
 //应用别名更方便
@@ -21,10 +18,9 @@ using Acgi = Autodesk.AutoCAD.GraphicsInterface;
 using Acmgd = Autodesk.AutoCAD.Runtime;
 
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.Internal;
-using Autodesk.AutoCAD.PlottingServices;
 using Exception = System.Exception;
 
+[assembly: CommandClass(typeof(MELROLOR.HoleLofting.HoleLofting))]
 namespace MELROLOR.HoleLofting
 {
     public class HoleLofting
@@ -32,7 +28,7 @@ namespace MELROLOR.HoleLofting
         /// <summary>
         /// 曲线等距孔放样
         /// </summary>
-
+        [CommandMethod("hl")]
         public static void hl()
         {
             //选择曲线

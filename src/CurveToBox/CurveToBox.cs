@@ -8,7 +8,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 
-[assembly: CommandClass(typeof(MELROLOR.CurveToBox.CurveToBox))]
 namespace MELROLOR.CurveToBox
 {
     public class CurveToBox

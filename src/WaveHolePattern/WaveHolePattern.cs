@@ -5,7 +5,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.ApplicationServices;
 using AcApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
-[assembly: CommandClass(typeof(MELROLOR.WaveHolePattern.WaveHolePattern))]
 namespace MELROLOR.WaveHolePattern
 {
     /// <summary>

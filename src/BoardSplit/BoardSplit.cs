@@ -344,6 +344,7 @@ namespace MELROLOR.BoardSplit
             // The original first vertex ends the reversed list with bulge 0, since its outgoing
             // segment is the closing one.
             plt.AddVertexAt(plt.NumberOfVertices, pl.GetPoint2dAt(0), 0, 0, 0);
+            plt.Closed = pl.Closed;
 
             return plt;
         }

@@ -153,17 +153,17 @@ namespace MELROLOR.Tests
         public void CurvesplitOperationByCrossingCurves()
         {
             var line = Cv("L 0 0 10 0");
-            var r = CurvesplitOperation(line, new List<Curve> { Cv("L 3 -1 3 1"), Cv("L 7 -1 7 1"), Cv("L 2 -1 4 1"), Cv("L 0 5 10 5") });
+            var r = CurveOperationtools.CurvesplitOperation(line, new List<Curve> { Cv("L 3 -1 3 1"), Cv("L 7 -1 7 1"), Cv("L 2 -1 4 1"), Cv("L 0 5 10 5") });
             Assert.Equal(new double[] { 3, 4, 3 }, r.Select(c => c.GetLength()), new Tol());
-            Assert.Same(line, Assert.Single(CurvesplitOperation(line, new List<Curve> { Cv("L 0 5 10 5") })));
+            Assert.Same(line, Assert.Single(CurveOperationtools.CurvesplitOperation(line, new List<Curve> { Cv("L 0 5 10 5") })));
         }
 
         [Fact]
         public void CurveLengthSumsPiecesUnlessParameterSpanIsTiny()
         {
-            Assert.Equal(10 * Math.PI, CurveLength(Cv("A 0 0 10 0 180")), 6);
-            Assert.Equal(0, CurveLength(Cv("L 0 0 0.003 0")));                 // span 0.003 < 4 * 0.001
-            Assert.Equal(0.003, CurveLength(Pl("0,0 0.003,0", false)), 9);     // span 1: measured
+            Assert.Equal(10 * Math.PI, CurveOperationtools.CurveLength(Cv("A 0 0 10 0 180")), 6);
+            Assert.Equal(0, CurveOperationtools.CurveLength(Cv("L 0 0 0.003 0")));                 // span 0.003 < 4 * 0.001
+            Assert.Equal(0.003, CurveOperationtools.CurveLength(Pl("0,0 0.003,0", false)), 9);     // span 1: measured
         }
 
         [Fact]

@@ -225,7 +225,7 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             while (true)
             {
-                var line = Ask((options.MessageForAdding ?? "选择对象") + ": ");
+                var line = Ask(PromptOptions.WithColon(options.MessageForAdding ?? "选择对象"));
                 if (line == null) return new PromptSelectionResult(PromptStatus.Cancel, null);
                 if (line.Length == 0) return new PromptSelectionResult(PromptStatus.Error, null);
                 var db = ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database;

@@ -60,6 +60,12 @@ namespace Autodesk.AutoCAD.EditorInput
             var text = Message ?? "";
             if (AppendKeywordsToMessage && Keywords.Count > 0) text += " " + Keywords.GetDisplayString(true);
             if (!string.IsNullOrEmpty(defaultText)) text += " <" + defaultText + ">";
+            return WithColon(text);
+        }
+
+        /// <summary>Ends a prompt with ": " unless it already ends with a colon.</summary>
+        internal static string WithColon(string text)
+        {
             var trimmed = text.TrimEnd();
             return trimmed.EndsWith(":") || trimmed.EndsWith("：") ? text : text + ": ";
         }

@@ -9,6 +9,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.ImageImport.ChooseImageAndInsert))]
 namespace MELROLOR.ImageImport
 {
     /// <summary>

@@ -8,10 +8,12 @@ using System.Windows.Forms; // For OpenFileDialog
 using Autodesk.AutoCAD.Colors;
 using IFoxCAD.Cad;
 
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.ImageImport.ImageImport))]
 namespace MELROLOR.ImageImport
 {
     public class ImageImport
     {
+        [Autodesk.AutoCAD.Runtime.CommandMethod("imageImport")]
         public static void imageImport()
         {
             // 选择样条曲线

@@ -12,11 +12,13 @@ using Autodesk.AutoCAD.Colors;
 using IColor = System.Drawing.Color;
 using Color = Autodesk.AutoCAD.Colors.Color;
 
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.ImageImport.PixelMapping))]
 namespace MELROLOR.ImageImport
 {
     public static class PixelMapping
     {
         static string _appName = "xstk";
+        [Autodesk.AutoCAD.Runtime.CommandMethod("pixelMapping")]
         public static void pixelMapping()
         {
 

@@ -7,6 +7,7 @@ using AcGeo = Autodesk.AutoCAD.Geometry;
 using AcApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using System.Collections.Generic;
 
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.InterpolateCurves.CurveDualBandJigCmd))]
 namespace MELROLOR.InterpolateCurves
 {
     /// <summary>

@@ -5,10 +5,12 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using AcDb = Autodesk.AutoCAD.DatabaseServices;
 
+[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.ResizeImage.ResizeImageClass))]
 namespace MELROLOR.ResizeImage
 {
     public class ResizeImageClass
     {
+        [CommandMethod("ResizeImage")]
         public static void ResizeImage()
         {
             var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;

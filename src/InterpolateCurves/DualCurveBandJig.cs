@@ -98,7 +98,8 @@ namespace MELROLOR.InterpolateCurves
             for (int k = 0; k < _pts1.Count; k++)
             {
                 Vector3d across = _pts2[k] - _pts1[k];
-                double t = across.LengthSqrd > 0 ? Math.Min(1.0, Math.Max(0.0, (p - _pts1[k]).DotProduct(across) / across.LengthSqrd)) : 0.0;
+                double len2 = across.DotProduct(across);
+                double t = len2 > 0 ? Math.Min(1.0, Math.Max(0.0, (p - _pts1[k]).DotProduct(across) / len2)) : 0.0;
                 double dist = p.DistanceTo(_pts1[k] + across * t);
                 if (dist < bestDist)
                 {

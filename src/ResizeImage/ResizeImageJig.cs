@@ -45,7 +45,7 @@ namespace MELROLOR.ResizeImage
             Vector3d d = _current - _orientation.Origin;
             // The point is measured along the image's own edges; the larger of the two scales
             // wins, so both edges grow or shrink together.
-            double scale = Math.Max(Math.Abs(d.DotProduct(u)) / u.LengthSqrd, Math.Abs(d.DotProduct(v)) / v.LengthSqrd);
+            double scale = Math.Max(Math.Abs(d.DotProduct(u)) / u.DotProduct(u), Math.Abs(d.DotProduct(v)) / v.DotProduct(v));
             ((RasterImage)Entity).Orientation = new CoordinateSystem3d(_orientation.Origin, u * scale, v * scale);
             return true;
         }

@@ -1,0 +1,11 @@
+// Stand-in for AutoCAD's Autodesk.AutoCAD.Geometry.CoordinateSystem3d: an origin and two axes.
+namespace Autodesk.AutoCAD.Geometry
+{
+    public partial struct CoordinateSystem3d
+    {
+        public CoordinateSystem3d(Point3d origin, Vector3d xAxis, Vector3d yAxis) { Origin = origin; Xaxis = xAxis; Yaxis = yAxis; }
+        public Point3d Origin { get; }
+        public Vector3d Xaxis { get; }
+        public Vector3d Yaxis { get; }
+    }
+}

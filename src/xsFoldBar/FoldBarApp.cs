@@ -22,7 +22,8 @@ namespace MELROLOR.xsFoldBar
 
         public void Terminate()
         {
-            palette = null;
+            if (palette != null)
+                palette.Visible = false;
         }
 
         //开启侧边菜单
@@ -37,11 +38,11 @@ namespace MELROLOR.xsFoldBar
             palette.Visible = true;
         }
 
-        //访问官网(登录校验地址所在的站点)
+        //访问官网(登录校验地址所在的站点),交给系统浏览器打开
         [CommandMethod("openUrl")]
         public static void OpenUrl()
         {
-            Process.Start("https://www.hole-portal.example/");
+            Process.Start("explorer.exe", "https://www.hole-portal.example/");
         }
     }
 }

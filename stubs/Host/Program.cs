@@ -20,6 +20,7 @@ namespace AcadHost
             var table = new CommandTable();
             foreach (var path in args) table.Load(Assembly.LoadFrom(path));
             Editor.Output.WriteLine("Commands: " + string.Join(" ", table.Names.OrderBy(n => n, StringComparer.OrdinalIgnoreCase)));
+            MenuBar.Print(Editor.Output);
             Loop(table);
             return 0;
         }
@@ -66,6 +67,7 @@ namespace AcadHost
                 case "SPLINE": return Add(SplineCmd());
                 case "ELLIPSE": return Add(EllipseCmd());
                 case "LIST": List(); return true;
+                case "MENU": MenuBar.Pick(); return true;
                 default: return false;
             }
         }

@@ -139,6 +139,7 @@ namespace MELROLOR.FreeFormUVDeform
                         {
                             ProcessRegion(bps, pl, guideLine, guideStart2d, guideDir);
                         }
+                        DrawHolesVRange(SrcHoles, bps, SrcHoles.Min(h => h.Center.X), SrcHoles.Max(h => h.Center.X));
                     }
                 }
             }

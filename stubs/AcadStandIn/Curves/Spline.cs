@@ -239,12 +239,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public override void GetStretchPoints(Point3dCollection stretchPoints) { foreach (var p in fit) stretchPoints.Add(p.P); }
 
+        /// <summary>Up to eight fit points are listed; a longer spline shows its first and last.</summary>
         internal override string ListGeometry
         {
             get
             {
                 var sb = new StringBuilder().Append(fit.Count).Append(" fit points:");
-                foreach (var p in fit) sb.Append(' ').Append(F(p));
+                for (int i = 0; i < fit.Count; i++)
+                    if (fit.Count <= 8 || i == 0 || i == fit.Count - 1) sb.Append(i > 0 && fit.Count > 8 ? " ... " : " ").Append(F(fit[i]));
                 return sb.Append(" length ").Append(F(ArcTo(EndParam))).ToString();
             }
         }

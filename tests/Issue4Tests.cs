@@ -10,9 +10,10 @@ namespace MELROLOR.Tests
 {
     public class Issue4Tests
     {
-        /// <summary>Runs the input while a timer waits for the first dialog, reads it, then closes it.</summary>
+        /// <summary>Runs the input while a timer waits for a dialog the command opens, reads it, then closes it.</summary>
         private static T Dialog<T>(Drawing d, Func<Form, T> read, params string[] input)
         {
+            var before = System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList();
             T got = default(T);
             bool seen = false;
             var timer = new Timer { Interval = 100 };
@@ -20,7 +21,7 @@ namespace MELROLOR.Tests
             {
                 foreach (Form f in System.Windows.Forms.Application.OpenForms)
                 {
-                    if (!f.Visible) continue;
+                    if (!f.Visible || before.Contains(f)) continue;
                     timer.Stop();
                     try { got = read(f); seen = true; }
                     finally { f.Close(); }

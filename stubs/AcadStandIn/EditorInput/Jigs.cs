@@ -52,19 +52,16 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public sealed partial class Editor
     {
-        /// <summary>Runs a jig: Sampler until it takes a point (or the input ends the drag), then Update or WorldDraw.</summary>
+        /// <summary>Runs a jig: one Sampler call takes the typed point (or ends the drag), then Update or WorldDraw.</summary>
         public PromptResult Drag(Jig jig)
         {
             var prompts = new JigPrompts();
-            while (true)
-            {
-                var status = jig.Sampler(prompts);
-                if (prompts.LastStatus != PromptStatus.OK) return new PromptResult(prompts.LastStatus, null);
-                if (status == SamplerStatus.Cancel) return new PromptResult(PromptStatus.Cancel, null);
-                if (jig is EntityJig ej) ej.Update();
-                else if (jig is DrawJig dj) dj.WorldDraw(new GraphicsInterface.WorldDraw());
-                return new PromptResult(PromptStatus.OK, null);
-            }
+            var status = jig.Sampler(prompts);
+            if (prompts.LastStatus != PromptStatus.OK) return new PromptResult(prompts.LastStatus, null);
+            if (status == SamplerStatus.Cancel) return new PromptResult(PromptStatus.Cancel, null);
+            if (jig is EntityJig ej) ej.Update();
+            else if (jig is DrawJig dj) dj.WorldDraw(new GraphicsInterface.WorldDraw());
+            return new PromptResult(PromptStatus.OK, null);
         }
     }
 }

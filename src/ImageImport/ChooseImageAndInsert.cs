@@ -10,7 +10,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 [assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.ImageImport.ChooseImageAndInsert))]
 
-[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.ImageImport.ChooseImageAndInsert))]
 namespace MELROLOR.ImageImport
 {
     /// <summary>

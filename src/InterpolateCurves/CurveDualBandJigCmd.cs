@@ -8,7 +8,6 @@ using AcApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using System.Collections.Generic;
 [assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.InterpolateCurves.CurveDualBandJigCmd))]
 
-[assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.InterpolateCurves.CurveDualBandJigCmd))]
 namespace MELROLOR.InterpolateCurves
 {
     /// <summary>

@@ -11,7 +11,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         internal Document(Database db) { Database = db; Editor = new Editor(this); }
         public Database Database { get; }
         public Editor Editor { get; }
-        public string Name => Database.Filename;
         public DocumentLock LockDocument() => new DocumentLock();
     }
 
@@ -36,8 +35,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static DialogResult ShowModalDialog(Form form) => form.ShowDialog();
         public static DialogResult ShowModalDialog(IWin32Window owner, Form form) => form.ShowDialog(owner);
         public static DialogResult ShowModalDialog(IWin32Window owner, Form form, bool persist) => form.ShowDialog(owner);
-        public static void ShowAlertDialog(string message) => MessageBox.Show(message);
-        public static IWin32Window MainWindow => null;
 
         /// <summary>AutoCAD's menu groups, reached through COM late binding.</summary>
         public static object MenuGroups { get; internal set; }

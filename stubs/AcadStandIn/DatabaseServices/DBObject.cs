@@ -69,19 +69,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     f.SetValue(this, f.GetValue(snapshot));
         }
-
-        public ResultBuffer GetXDataForApplication(string appName)
-        {
-            if (XData == null) return null;
-            var result = new List<TypedValue>();
-            bool inApp = false;
-            foreach (var tv in XData)
-            {
-                if (tv.TypeCode == (short)DxfCode.ExtendedDataRegAppName) inApp = Equals(tv.Value, appName);
-                if (inApp) result.Add(tv);
-            }
-            return result.Count == 0 ? null : new ResultBuffer(result.ToArray());
-        }
     }
 
     public abstract partial class Entity : DBObject
@@ -95,12 +82,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { if (ObjectId.Database != null && !ObjectId.Database.LayerExists(value)) throw new Runtime.Exception(Runtime.ErrorStatus.KeyNotFound); layer = value; }
         }
 
-        public ObjectId LayerId
-        {
-            get => Database?.LayerIdOf(layer) ?? ObjectId.Null;
-            set => layer = ((LayerTableRecord)value.GetObject(OpenMode.ForRead)).Name;
-        }
-
         public Color Color { get => color; set => color = value; }
 
         public int ColorIndex
@@ -110,12 +91,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public string Linetype { get; set; } = "ByLayer";
-        public bool Visible { get; set; } = true;
 
         public void SetDatabaseDefaults() { }
-
-        /// <summary>The entity's type name, as LIST shows it.</summary>
-        internal virtual string ListName => GetType().Name.ToUpperInvariant();
 
         /// <summary>The entity's geometry as LIST shows it.</summary>
         internal virtual string ListGeometry => "";

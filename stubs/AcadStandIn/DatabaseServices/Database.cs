@@ -27,7 +27,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsNull => Database == null;
         public bool IsValid => !IsNull && Database.Find(Handle.Value) != null;
         public bool IsErased => IsValid && Database.Find(Handle.Value).IsErased;
-        public long OldIdPtr => Handle.Value;
 
         public DBObject GetObject(OpenMode mode) => GetObject(mode, false);
 
@@ -82,10 +81,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId RegAppTableId { get; }
         public ObjectId NamedObjectsDictionaryId { get; }
         public ObjectId CurrentSpaceId { get; }
-        public ObjectId ModelSpaceId => CurrentSpaceId;
-        public ObjectId Clayer { get => LayerIdOf("0"); set { } }
         public bool Orthomode { get; set; }
-        public string Filename { get; set; } = "Drawing1.dwg";
 
         public void Dispose() { }
 
@@ -133,8 +129,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal TransactionManager(Database db) { Database = db; }
         internal Database Database { get; }
         internal static Transaction Top => stack.Count > 0 ? stack.Peek() : null;
-        public Transaction TopTransaction => Top;
-        public int NumberOfActiveTransactions => stack.Count;
 
         public Transaction StartTransaction()
         {
@@ -142,8 +136,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             stack.Push(tr);
             return tr;
         }
-
-        public Transaction StartOpenCloseTransaction() => StartTransaction();
 
         internal static void End(Transaction tr)
         {
@@ -267,9 +259,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public partial class LayerTableRecord : SymbolTableRecord
     {
         public Colors.Color Color { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, 7);
-        public bool IsOff { get; set; }
-        public bool IsFrozen { get; set; }
-        public bool IsLocked { get; set; }
     }
 
     public partial class BlockTableRecord : SymbolTableRecord, IEnumerable

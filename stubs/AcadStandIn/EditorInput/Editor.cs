@@ -56,13 +56,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
         private static bool TryNumber(string text, out double value) => double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
 
-        public PromptResult GetKeywords(string message, params string[] globalKeywords)
-        {
-            var o = new PromptKeywordOptions(message);
-            foreach (var k in globalKeywords) o.Keywords.Add(k);
-            return GetKeywords(o);
-        }
-
         public PromptResult GetKeywords(PromptKeywordOptions options)
         {
             while (true)
@@ -242,15 +235,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (ids.Count == 0) return new PromptSelectionResult(PromptStatus.Error, null);
                 return new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids));
             }
-        }
-
-        public PromptSelectionResult SelectAll() => SelectAll(null);
-
-        public PromptSelectionResult SelectAll(SelectionFilter filter)
-        {
-            var db = ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database;
-            var ids = db.Entities().Where(e => filter == null || Matches(e, filter.Values)).Select(e => e.ObjectId).ToList();
-            return ids.Count == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids));
         }
 
         private void WriteLine(string text) => Output.WriteLine(text);

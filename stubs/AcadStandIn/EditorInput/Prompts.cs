@@ -45,14 +45,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public string Message { get; set; }
         public KeywordCollection Keywords { get; } = new KeywordCollection();
         public bool AppendKeywordsToMessage { get; set; } = true;
-        public bool IsReadOnly => false;
-
-        public void SetMessageAndKeywords(string messageAndKeywords, string globalKeywords)
-        {
-            Message = messageAndKeywords;
-            Keywords.Clear();
-            foreach (var k in globalKeywords.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) Keywords.Add(k);
-        }
 
         /// <summary>The message as the command line shows it: keywords and default appended.</summary>
         internal virtual string FullMessage(string defaultText)
@@ -74,7 +66,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public partial class PromptKeywordOptions : PromptOptions
     {
         public PromptKeywordOptions(string message) : base(message) { }
-        public PromptKeywordOptions(string messageAndKeywords, string globalKeywords) : base(messageAndKeywords) { SetMessageAndKeywords(messageAndKeywords, globalKeywords); }
         public bool AllowNone { get; set; }
         public bool AllowArbitraryInput { get; set; }
     }
@@ -138,10 +129,8 @@ namespace Autodesk.AutoCAD.EditorInput
         internal string RejectMessage = "";
         public PromptEntityOptions(string message) : base(message) { }
         public bool AllowNone { get; set; }
-        public bool AllowObjectOnLockedLayer { get; set; }
         public void SetRejectMessage(string message) => RejectMessage = message;
         public void AddAllowedClass(Type type, bool exactMatch) => Allowed.Add((type, exactMatch));
-        public void RemoveAllowedClass(Type type) => Allowed.RemoveAll(a => a.type == type);
     }
 
     public partial class PromptSelectionOptions
@@ -150,7 +139,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public string MessageForRemoval { get; set; }
         public bool AllowDuplicates { get; set; }
         public bool SingleOnly { get; set; }
-        public bool SinglePickInSpace { get; set; }
         public bool RejectObjectsOnLockedLayers { get; set; }
         public KeywordCollection Keywords { get; } = new KeywordCollection();
     }
@@ -215,6 +203,5 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public SelectionFilter(TypedValue[] values) { Values = values; }
         internal TypedValue[] Values { get; }
-        public TypedValue[] GetFilter() => Values;
     }
 }

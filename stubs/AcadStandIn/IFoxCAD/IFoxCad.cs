@@ -33,7 +33,6 @@ namespace IFoxCAD.Cad
 
         public Database Database { get; }
         public Transaction Transaction { get; }
-        public Editor Editor => Env.Editor;
         public BlockTableRecord CurrentSpace => (BlockTableRecord)Transaction.GetObject(Database.CurrentSpaceId, OpenMode.ForRead);
         public SymbolTable<LayerTable, LayerTableRecord> LayerTable => new SymbolTable<LayerTable, LayerTableRecord>(Transaction, Database.LayerTableId);
         public SymbolTable<RegAppTable, RegAppTableRecord> RegAppTable => new SymbolTable<RegAppTable, RegAppTableRecord>(Transaction, Database.RegAppTableId);
@@ -97,8 +96,6 @@ namespace IFoxCAD.Cad
         public double MaxZ { get; set; }
         public Point3d Min => new Point3d(MinX, MinY, MinZ);
         public Point3d Max => new Point3d(MaxX, MaxY, MaxZ);
-        public double Width => MaxX - MinX;
-        public double Height => MaxY - MinY;
         public override string ToString() => $"{Min}-{Max}";
     }
 

@@ -1,7 +1,6 @@
 // Stand-in for IFoxCAD's late-bound COM calls (IFoxCAD.Com.LateBinding): members are found by name,
 // in any case, as COM finds them.
 using System;
-using System.Linq;
 using System.Reflection;
 
 namespace IFoxCAD.Com
@@ -14,12 +13,6 @@ namespace IFoxCAD.Com
         {
             var property = obj.GetType().GetProperty(name, Flags) ?? throw new MissingMemberException(obj.GetType().Name, name);
             return property.GetValue(obj, args.Length == 0 ? null : args);
-        }
-
-        public static void SetProperty(object obj, string name, params object[] args)
-        {
-            var property = obj.GetType().GetProperty(name, Flags) ?? throw new MissingMemberException(obj.GetType().Name, name);
-            property.SetValue(obj, args[args.Length - 1], args.Length == 1 ? null : args.Take(args.Length - 1).ToArray());
         }
 
         public static object Invoke(object obj, string name, params object[] args)

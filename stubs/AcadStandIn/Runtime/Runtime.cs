@@ -4,18 +4,11 @@ using System;
 
 namespace Autodesk.AutoCAD.Runtime
 {
-    [Flags]
-    public enum CommandFlags { Modal = 0, Transparent = 1, UsePickSet = 2, Redraw = 4, Session = 0x200000 }
-
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class CommandMethodAttribute : Attribute
     {
         public CommandMethodAttribute(string globalName) { GlobalName = globalName; }
-        public CommandMethodAttribute(string globalName, CommandFlags flags) : this(globalName) { Flags = flags; }
-        public CommandMethodAttribute(string groupName, string globalName, CommandFlags flags) : this(globalName, flags) { GroupName = groupName; }
         public string GlobalName { get; }
-        public string GroupName { get; }
-        public CommandFlags Flags { get; }
     }
 
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]

@@ -127,13 +127,18 @@ namespace MELROLOR.Tests
         }
 
         [Fact]
-        public void InsertHolesPoissonKeepsTheMinimumDistanceWithinTheOutlineBox()
+        public void InsertHolesPoissonFillsTheOutlineBoxWhateverTheDrawingOrder()
         {
             var d = new Drawing();
-            d.Type("PLINE", "0,0", "30,0", "30,20", "0,20", "C", "InsertHolesPoisson", "7");
+            // the first two vertices share X: the box has no width, so no holes
+            d.Type("PLINE", "0,0", "0,25", "40,25", "40,0", "C");
+            d.Type("InsertHolesPoisson", d.Last);
+            Assert.Empty(d.All<Circle>());
+            d.Type("PLINE", "0,0", "40,0", "40,-25", "0,-25", "C");
+            d.Type("InsertHolesPoisson", d.Last);
             var centres = d.All<Circle>().Select(c => c.Center).ToList();
             Assert.True(centres.Count > 20);
-            Assert.All(centres, c => Assert.True(c.X >= 0 && c.X <= 30 && c.Y >= 0 && c.Y <= 20));
+            Assert.All(centres, c => Assert.True(c.X >= 0 && c.X <= 40 && c.Y >= -25 && c.Y <= 0));
             for (int i = 0; i < centres.Count; i++)
                 for (int j = i + 1; j < centres.Count; j++)
                     Assert.True(centres[i].DistanceTo(centres[j]) >= 3);

@@ -89,24 +89,25 @@ namespace MELROLOR.Tests
         public void ImageScStretchesThePatternWithInterpolatedWidthsAndErasesTheOld()
         {
             var d = new Drawing();
-            var input = Circles("0,10 1", "10,10 2", "0,0 3", "10,0 4").ToList();
-            input.AddRange(new[] { "imageSc", "all", "0,0", "70,-30" });
-            d.Type(input.ToArray());
+            // 4 columns x 3 rows at spacing 10, radius 1 to 4 from left to right
+            d.Type(Circles(Enumerable.Range(0, 3).SelectMany(row => Enumerable.Range(0, 4).Select(col => $"{col * 10},{row * 10} {col + 1}")).ToArray()));
+            var old = d.All<Circle>().Max(c => c.Handle.Value);
+            d.Type("imageSc", "all", "0,0", "60,-60");
             var cs = d.All<Circle>();
-            // 2 x 2 holes become 9 columns x 5 rows at the same spacing, from the top-left hole
-            Assert.Equal(45, cs.Count);
-            Assert.DoesNotContain(cs, c => c.Handle.Value <= 10);
-            Assert.Equal(1.0, cs.Single(c => c.Center.X == 0 && c.Center.Y == 10).Radius, 6);
-            Assert.Equal(1.0 + 8.0 / 9, cs.Single(c => c.Center.X == 40 && c.Center.Y == 10).Radius, 6);
-            Assert.Equal(4.0, cs.Single(c => c.Center.X == 80 && c.Center.Y == -30).Radius, 6);
+            // 6 columns and 6 rows more: 10 x 9 holes at the same spacing, from the top-left hole
+            Assert.Equal(90, cs.Count);
+            Assert.DoesNotContain(cs, c => c.Handle.Value <= old);
+            Assert.Equal(1.0, cs.Single(c => c.Center.X == 0 && c.Center.Y == 20).Radius, 6);
+            Assert.Equal(1.4, cs.Single(c => c.Center.X == 10 && c.Center.Y == 20).Radius, 6);
+            Assert.Equal(4.0, cs.Single(c => c.Center.X == 90 && c.Center.Y == -60).Radius, 6);
         }
 
         [Fact]
-        public void ImageScRefusesAStretchThatIsTooShortOrChangesTooLittle()
+        public void ImageScRefusesAStretchThatIsTooShortOrLeavesTooFewColumns()
         {
             var d = new Drawing();
             var input = Circles("0,10 1", "10,10 2", "0,0 3", "10,0 4").ToList();
-            input.AddRange(new[] { "imageSc", "all", "0,0", "0.5,0", "imageSc", "all", "0,0", "20,-20" });
+            input.AddRange(new[] { "imageSc", "all", "0,0", "0.5,0", "imageSc", "all", "0,0", "20,-60" });
             var output = d.Type(input.ToArray());
             Assert.Contains("拉伸间距太小", output);
             Assert.Contains("拉伸后尺寸太小", output);
@@ -170,6 +171,15 @@ namespace MELROLOR.Tests
             Assert.Equal(new int[] { 0, 0, 0, Color.LightGray.R, Color.LightGray.R }, px);
             Assert.Equal(3, Listed(before).Length);
             Assert.Equal(Listed(before), Listed(d.Type("LIST")));
+        }
+
+        [Fact]
+        public void HoleDrawCancelledAtTheBorderLeavesTheHolesWhereTheyWere()
+        {
+            var d = new Drawing();
+            var before = Listed(d.Type(Circles("10,50 5").Concat(new[] { "LIST" }).ToArray()));
+            Assert.Single(before);
+            Assert.Equal(before, Listed(d.Type("holedraw", "n", "all", "esc", "LIST")));
         }
     }
 }

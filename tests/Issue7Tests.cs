@@ -79,26 +79,18 @@ namespace MELROLOR.Tests
         }
 
         [Fact]
-        public void OpenUrlHandsTheSiteToTheSystemLauncher()
+        public void OpenUrlAndItsMenuItemHandTheSiteToTheLauncherBesideTheHost()
         {
-            var dir = Path.Combine(Path.GetTempPath(), "launcher" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            var launcher = Path.Combine(dir, "explorer.exe");
-            File.WriteAllText(launcher, "#!/bin/sh\necho \"$@\" > \"" + dir + "/opened\"\n");
-            System.Diagnostics.Process.Start("chmod", "+x " + launcher).WaitForExit();
-            var path = Environment.GetEnvironmentVariable("PATH");
-            Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
-            try
+            // started from another folder, as the README's start command is
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            var info = new System.Diagnostics.ProcessStartInfo("mono", $"\"{Path.Combine(dir, "AcadHost.exe")}\" \"{Path.Combine(dir, "MELROLOR.dll")}\"")
+            { WorkingDirectory = Path.GetTempPath(), UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+            using (var host = System.Diagnostics.Process.Start(info))
             {
-                new Drawing().Type("openUrl");
-                var opened = Path.Combine(dir, "opened");
-                for (int i = 0; i < 100 && !File.Exists(opened); i++) Thread.Sleep(50);
-                Assert.Equal("https://www.hole-portal.example/", File.ReadAllText(opened).Trim());
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("PATH", path);
-                Directory.Delete(dir, true);
+                host.StandardInput.Write("openUrl\nMENU\n3\nQUIT\n");
+                host.StandardInput.Close();
+                var output = host.StandardOutput.ReadToEnd();
+                Assert.Equal(2, output.Split('\n').Count(l => l.Trim() == "https://www.hole-portal.example/"));
             }
         }
 

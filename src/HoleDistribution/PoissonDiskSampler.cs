@@ -12,14 +12,19 @@ namespace MELROLOR.HoleDistribution
         private double minimumDistance;
         private double width;
         private double height;
+        // 宽高的正负随绘制方向而定：按绝对值采样，返回前按符号翻转
+        private int signX;
+        private int signY;
         // 每个活动点最多尝试的候选点数
         private const int maxAttempts = 30;
 
         public PoissonDiskSampler(double minimumDistance, double width, double height)
         {
             this.minimumDistance = minimumDistance;
-            this.width = width;
-            this.height = height;
+            this.width = Math.Abs(width);
+            this.height = Math.Abs(height);
+            signX = Math.Sign(width);
+            signY = Math.Sign(height);
         }
 
         /// <summary>
@@ -30,6 +35,8 @@ namespace MELROLOR.HoleDistribution
             List<Point2d> samples = new List<Point2d>();
             List<Point2d> active = new List<Point2d>();
             Random rand = new Random();
+            if (width == 0 || height == 0)
+                return samples;
 
             // 网格边长为 r/√2，每格最多只有一个点，格内存采样点序号+1，0表示空
             double cellSize = minimumDistance / Math.Sqrt(2);
@@ -83,7 +90,7 @@ namespace MELROLOR.HoleDistribution
                 if (!found)
                     active.RemoveAt(index);
             }
-            return samples;
+            return samples.ConvertAll(p => new Point2d(p.X * signX, p.Y * signY));
         }
     }
 }

@@ -120,6 +120,7 @@ namespace MELROLOR.HoleDraw
                             }
                             else
                             {
+                                tr.Abort();
                                 return;
                             }
                         }

@@ -86,9 +86,8 @@ namespace MELROLOR.ImageScalc
                 double dy = 1;
                 dx = (-pt1.Value.X + pt2.Value.X) / dx_hole;
                 dy = (-pt1.Value.Y + pt2.Value.Y) / dy_hole;
-                // The stretch is refused unless both the column and the row counts change by at
-                // least five.
-                if (Math.Abs(list_pconts[0].Count - dx) < 5 || Math.Abs(list_pconts.Count - dy) < 5)
+                // The stretch is refused when it leaves fewer than five columns or five rows.
+                if (Math.Abs(list_pconts[0].Count + dx) < 5 || Math.Abs(list_pconts.Count - dy) < 5)
                 {
                     Env.Editor.WriteMessage("拉伸后尺寸太小");
                     return;

@@ -17,6 +17,8 @@ namespace AcadHost
         public static int Main(string[] args)
         {
             Console.OutputEncoding = new System.Text.UTF8Encoding(false);
+            // The host's folder comes first on PATH, so that the stand-in launcher beside it is found.
+            Environment.SetEnvironmentVariable("PATH", AppDomain.CurrentDomain.BaseDirectory + System.IO.Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             var table = new CommandTable();
             foreach (var path in args) table.Load(Assembly.LoadFrom(path));
             Editor.Output.WriteLine("Commands: " + string.Join(" ", table.Names.OrderBy(n => n, StringComparer.OrdinalIgnoreCase)));

@@ -89,7 +89,8 @@ namespace MELROLOR.Tests
                 host.StandardInput.Write("openUrl\nMENU\n3\nQUIT\n");
                 host.StandardInput.Close();
                 var output = host.StandardOutput.ReadToEnd();
-                Assert.Equal(2, output.Split('\n').Count(l => l.Trim() == "https://www.hole-portal.example/"));
+                // the launcher runs on its own, so its line may land after the next prompt
+                Assert.Equal(3, output.Split(new[] { "https://www.hole-portal.example/\n" }, StringSplitOptions.None).Length);
             }
         }
 

@@ -97,6 +97,15 @@ namespace MELROLOR.Tests
         }
 
         [Fact]
+        public void AhcCancelledAtTheFillShapeLeavesTheHolesAsTheyWere()
+        {
+            var d = new Drawing();
+            d.Type("CIRCLE", "0,10.4", "1", "CIRCLE", "10.3,9.8", "1", "CIRCLE", "-0.2,0.3", "1");
+            d.Type("AHC", "all", "a", "2", "y", "2", "esc");
+            Assert.Equal(new[] { "0,10.4", "10.3,9.8", "-0.2,0.3" }, d.All<Circle>().Select(c => $"{c.Center.X},{c.Center.Y}"));
+        }
+
+        [Fact]
         public void DrawGalaxyDrawsFourArmsOfSmallCircles()
         {
             var d = new Drawing();

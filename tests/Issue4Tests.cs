@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
 using Xunit;
@@ -83,6 +84,24 @@ namespace MELROLOR.Tests
             Assert.Equal(12, copies.Count);
             Assert.Equal(new[] { 5.0, 15, 25 }, copies.Select(c => c.Center.X).Distinct().OrderBy(x => x));
             Assert.Equal(new[] { 5.0, 15, 35, 45 }, copies.Select(c => c.Center.Y).Distinct().OrderBy(y => y));
+        }
+
+        [Fact]
+        public void HoleBox1KeepsColumnsNeitherCellCanTakeAndGivesANarrowCellOneColumn()
+        {
+            var d = new Drawing();
+            var input = Circles("-100,0 1", "-95,0 1", "-90,0 1", "-85,0 1", "-80,0 1", "-75,0 1").Concat(Rect(0, 0, 30, 20)).Concat(Rect(28, 0, 58, 20)).ToList();
+            input.AddRange(new[] { "holeBox1", "7 8 9 A B C", "10", "10", "5", "D E" });
+            // columns 25 and 33 lie closer than 10, but 25 is left of the right cell's margin: both stay
+            Assert.True(Task.Run(() => d.Type(input.ToArray())).Wait(10000), "holeBox1 did not end");
+            Assert.Equal("15,15:1 25,15:1 33,15:1 43,15:1 5,15:1 53,15:1", Centers(d.All<Circle>().Skip(6)));
+
+            d = new Drawing();
+            input = Circles("0,5 1", "5,5 2", "0,0 3", "5,0 4").Concat(Rect(0, 0, 18, 30)).ToList();
+            input.AddRange(new[] { "holeBox1", "7 8 9 A", "10", "10", "5", "B" });
+            d.Type(input.ToArray());
+            // 8 between the margins: one column, on the left margin
+            Assert.Equal("5,15:3 5,25:1", Centers(d.All<Circle>().Skip(4)));
         }
 
         [Fact]

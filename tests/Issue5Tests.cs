@@ -59,6 +59,41 @@ namespace MELROLOR.Tests
         }
 
         [Fact]
+        public void FramesPastTheLastBandOfHolesStayEmpty()
+        {
+            var d = new Drawing();
+            var input = new List<string>(Rect(0, 0, 300, 200));
+            input.AddRange(Rect(400, 0, 700, 200));
+            for (int i = 0; i < 3; i++) input.AddRange(new[] { "CIRCLE", $"{1000 + 50 * i},1000", "5" });
+            input.AddRange(new[] { "FreeFormDeformHoles", $"{H(2)} {H(3)} {H(4)}", "-50,100", "750,100", $"{H(0)} {H(1)}" });
+            var output = d.Type(input.ToArray());
+
+            Assert.DoesNotContain("Exception", output);
+            Assert.Equal(3, d.All<Circle>().Count(c => c.Center.X < 300));
+            Assert.Equal(6, d.All<Circle>().Count);
+        }
+
+        [Fact]
+        public void DrawHolesNUVRangeGivesEachBoxTheNextColumnAndLeavesBoxesPastTheLastEmpty()
+        {
+            var d = new Drawing();
+            var bps = new List<boxPar>();
+            var guide = new Line(new Point3d(-50, 100, 0), new Point3d(1150, 100, 0));
+            foreach (var x in new[] { 0, 400, 800 })
+                FreeFormUVDeform.FreeFormUVDeform.ProcessRegion(bps, Poly(true, (x, 0, 0), (x + 300, 0, 0), (x + 300, 200, 0), (x, 200, 0)), guide, new Point2d(-50, 100), new Vector2d(1, 0));
+            var holes = new List<SrcHole>();
+            for (int col = 0; col < 8; col++)
+                for (int row = 0; row < 2; row++)
+                    holes.Add(new SrcHole { Center = new Point3d(1000 + 50 * col, 1000 + 100 * row, 0), Width = 10, Type = "Circle" });
+            FreeFormUVDeform.FreeFormUVDeform.DrawHolesNUVRange(holes, bps);
+            // The first box (200 across the guide) takes the five columns up to X 1200, the second the
+            // last three; the third finds none left.
+            var expected = new[] { 0.0, 50, 100, 150, 200 }.SelectMany(y => new[] { (0.0, y), (300, y) })
+                .Concat(new[] { 0.0, 100, 200 }.SelectMany(y => new[] { (400.0, y), (700, y) }));
+            Assert.Equal(expected.OrderBy(p => p), d.All<Circle>().Select(c => (Math.Round(c.Center.X, 6), Math.Round(c.Center.Y, 6))).OrderBy(p => p));
+        }
+
+        [Fact]
         public void PolylineHolesAreTurnedWithTheFrame()
         {
             var d = new Drawing();

@@ -353,9 +353,11 @@ namespace MELROLOR.FreeFormUVDeform
         {
             // Each box takes the next band of holes, starting from the lowest remaining Y. A band
             // covers at most the box height, with a 0.01 tolerance on both edges. Holes in a band
-            // are removed from the list, so no hole is drawn twice.
+            // are removed from the list, so no hole is drawn twice. Boxes left once every hole is
+            // drawn stay empty.
             for (int index = 0; index < bps.Count; index++)
             {
+                if (vRangeSrcHoles.Count == 0) break;
                 boxPar bp = bps[index];
                 // 若物料Y向包络矩形高度大于格子高度, 分块绘制
                 var minY = vRangeSrcHoles.Min(h => h.Center.Y);
@@ -437,6 +439,7 @@ namespace MELROLOR.FreeFormUVDeform
         {
             for (int index = 0; index < bps.Count; index++)
             {
+                if (SrcHoles.Count == 0) break;
                 boxPar bp = bps[index];
                 //  确定列特征
                 double u_total = bp.U_total;
@@ -452,6 +455,9 @@ namespace MELROLOR.FreeFormUVDeform
                 // TakeWhile stops at the first hole beyond the boundary. Only a leading run is
                 // taken, so holes are expected in ascending X.
                 List<SrcHole> tempSrcHoles = SrcHoles.TakeWhile(h => h.Center.X <= boundary).ToList();
+                // The column leaves the list, holes above the box included, so the next box starts
+                // at the next column.
+                SrcHoles = SrcHoles.Skip(tempSrcHoles.Count).ToList();
                 // The column's right edge is the last hole taken, so the mapped holes span the
                 // full width of the box.
                 double maxU = tempSrcHoles.Last().Center.X;

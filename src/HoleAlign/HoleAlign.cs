@@ -114,8 +114,8 @@ namespace MELROLOR.HoleAlign
           tem = pListYAlign(tem);
           //检查孔位，是否度缺失分孔，提示是否需要补孔
           bool judge = false;
-          // The default template is a copy of the first selected hole; it is only used when a fill
-          // size has been entered.
+          // The default template is a copy of the first selected hole; the chosen fill shape replaces
+          // it before any hole is filled.
           Entity tempHole = selectCurveList[0].Clone() as Entity;
           for (int i = 1; i < tem.Count; i++)
           {
@@ -143,7 +143,7 @@ namespace MELROLOR.HoleAlign
                   Math.Round(minRadius, 2).ToString() + "~" +
                   Math.Round(maxRadius, 2).ToString());
                 PromptDoubleResult promptValue1 = Env.Editor.GetDouble(promptDouble1);
-                if (promptValue1.Status != PromptStatus.OK) return;
+                if (promptValue1.Status != PromptStatus.OK) { tempHole.Dispose(); return; }
                 // Stays 0 unless the user asks for filling; at 0 no placeholder is drawn later.
                 smallHoleRadius = promptValue1.Value;
                 //选择补孔形状
@@ -160,6 +160,7 @@ namespace MELROLOR.HoleAlign
                 {
                   //设立临时Hole
                   Entity hole = tem[0][0].cuId.GetObject(OpenMode.ForWrite) as Entity;
+                  tempHole.Dispose();
                   if (pKeyRes2.StringResult == "s")
                   {
                     // The shape builders are given half the entered size, centred on the origin.
@@ -196,6 +197,12 @@ namespace MELROLOR.HoleAlign
                   }
                   tempHole.Layer = hole.Layer;
                 }
+                else
+                {
+                  // Cancelling the shape, like cancelling the size, ends the command unchanged.
+                  tempHole.Dispose();
+                  return;
+                }
               }
             }
           }
@@ -230,6 +237,7 @@ namespace MELROLOR.HoleAlign
               }
             }
           }
+          tempHole.Dispose();
 
         }
       }

@@ -156,10 +156,11 @@ namespace MELROLOR.HoleInBox1
                                 // For example, with pw = 95 and xDistance = 10, wcount = 9 and
                                 // realWSize is about 10.56, so the first and last columns sit
                                 // exactly on the margins. If pw is less than xDistance, wcount is
-                                // 0 and the division gives infinity.
-                                double realWSize = pw / wcount;//根据向下取整得到的个数计算出真实的间距
+                                // 0 and the spacing stays xDistance, leaving one column on the
+                                // left margin.
+                                double realWSize = wcount == 0 ? axisCol.xDistance : pw / wcount;//根据向下取整得到的个数计算出真实的间距
                                 int hCount = (int)Math.Floor(ph / axisCol.yDistance);
-                                double realHSize = ph / hCount;
+                                double realHSize = hCount == 0 ? axisCol.yDistance : ph / hCount;
                                 Env.Editor.WriteMessage(wcount.ToString() + "," + realWSize.ToString() + "," + hCount.ToString() + "," + realHSize.ToString() + "\n");
 
                                 // The loop runs count+1 times because a count of gaps needs
@@ -276,14 +277,13 @@ namespace MELROLOR.HoleInBox1
                             // that is reshaped.
                             id = axisCol.xNormalShaped[x1][0];
 
-                            ChangeAxis(x1, x2, id, axisCol);
-
                             // Each merge changes xAxisCol, so the scan stops and starts again from
-                            // the left. The loop ends only after a full pass finds no neighbouring
-                            // pair closer than xDistance.
-                            break;
+                            // the left. A pair the cell cannot be moved for is passed over. The loop
+                            // ends after a full pass merges no neighbouring pair closer than
+                            // xDistance.
+                            if (ChangeAxis(x1, x2, id, axisCol)) break;
                         }
-                        else if (i == axisCol.xAxisCol.Count - 2) { next = false; }
+                        if (i == axisCol.xAxisCol.Count - 2) { next = false; }
                     }
                     if (axisCol.xAxisCol.Count < 2) next = false;
                 }
@@ -328,12 +328,13 @@ namespace MELROLOR.HoleInBox1
         /// <param name="targetAxis">替换目标坐标值</param>
         /// <param name="bp">需要操作的边界</param>
         /// <param name="ac">坐标参数</param>
-        private static void ChangeAxis(double currentAxis, double targetAxis, ObjectId bp, AxisCol ac)
+        /// <returns>是否已修改</returns>
+        private static bool ChangeAxis(double currentAxis, double targetAxis, ObjectId bp, AxisCol ac)
         {
             // The target column must lie strictly inside the cell's left margin and no further
-            // right than its right margin. Otherwise the cell is left unchanged.
-            if (targetAxis <= ac.borders[bp].bInfo.MinX + ac.edgeDistance) return;
-            if (targetAxis > ac.borders[bp].bInfo.MaxX - ac.edgeDistance) return;
+            // right than its right margin. Otherwise the cell is left unchanged and false returned.
+            if (targetAxis <= ac.borders[bp].bInfo.MinX + ac.edgeDistance) return false;
+            if (targetAxis > ac.borders[bp].bInfo.MaxX - ac.edgeDistance) return false;
 
             // This width is measured before any columns are removed, from the new start column to
             // the right margin.
@@ -451,6 +452,7 @@ namespace MELROLOR.HoleInBox1
             ac.yAxisCol.Sort();
             // Rows are ordered from top to bottom to match the row order of the hole lists.
             ac.yAxisCol.Reverse();
+            return true;
         }
 
     }

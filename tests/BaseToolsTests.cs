@@ -217,7 +217,7 @@ namespace MELROLOR.Tests
             Assert.Throws<InvalidCastException>(() => d.Db.ArcOutRepeat(new LinkedList<Curve>(new[] { Cv("L 0 0 1 0") })));
         }
 
-        // Line and Arc do not explode, so bare lines and arcs come as polylines ("P" closes them).
+        // "P" polylines (closed) are measured by their line and arc pieces; bare lines, arcs and circles whole.
         [Theory]
         [InlineData("P 0,0 10,0", "C 5 0 2", 0)]                        // crossing
         [InlineData("P 0,0 10,0", "C 5 5 2", 3)]
@@ -228,6 +228,14 @@ namespace MELROLOR.Tests
         [InlineData("P 5,0,0.414213562373 0,5", "C -20 0 2", 18.615528128)] // the arc's own extent, not its circle
         [InlineData("C -20 0 2", "P 5,0,0.414213562373 0,5", 18.615528128)]
         [InlineData("C 0 0 2", "C 8 0 1", 5)]
+        [InlineData("C 0 0 10", "C 3 0 2", 5)]                          // circle inside circle
+        [InlineData("P 5,0,1 -5,0,1", "P 2,0,1 -2,0,1", 3)]             // concentric arcs
+        [InlineData("A 0 0 5 90 270", "A 20 0 5 270 90", 20)]           // arcs facing away
+        [InlineData("P 5,0,1 -5,0,1", "C 0 2 10", 3)]                   // arcs inside a circle
+        [InlineData("P -3,0 3,0", "C 0 0 5", 2)]                        // segment inside a circle
+        [InlineData("P -1,1 1,1", "P 5,0,1 -5,0,1", 3.585786438)]       // segment inside the arcs' circle
+        [InlineData("A 0 0 5 0 180", "L -3 -6 3 -6", 6.324555320)]      // segment by the arc's missing half
+        [InlineData("L 0 0 10 0", "C 5 5 2", 3)]
         public void DistanceBetweenCurvesPerPieceKind(string a, string b, double dist)
             => Assert.Equal(dist, DistanceCalculator.DistanceBetweenCurves(Cv(a), Cv(b)), 6);
 

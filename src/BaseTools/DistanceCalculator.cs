@@ -27,8 +27,9 @@ namespace MELROLOR.BaseTools
             }
             DBObjectCollection curveSegments1 = new DBObjectCollection();
             DBObjectCollection curveSegments2 = new DBObjectCollection();
-            // A circle is kept whole because the pair methods below take Circle directly.
-            if (curve1 is Circle)
+            // A circle, line or arc is kept whole: the pair methods below take it directly, and it
+            // does not explode.
+            if (curve1 is Circle || curve1 is Line || curve1 is Arc)
             {
                 curveSegments1.Add(curve1);
             }
@@ -36,7 +37,7 @@ namespace MELROLOR.BaseTools
             {
                 curve1.Explode(curveSegments1);
             }
-            if (curve2 is Circle)
+            if (curve2 is Circle || curve2 is Line || curve2 is Arc)
             {
                 curveSegments2.Add(curve2);
             }
@@ -57,6 +58,15 @@ namespace MELROLOR.BaseTools
                         minDistance = segmentDistance;
                     }
                 }
+            }
+            // The exploded pieces belong to no database, so they are disposed here.
+            foreach (DBObject segment in curveSegments1)
+            {
+                if (segment != curve1) segment.Dispose();
+            }
+            foreach (DBObject segment in curveSegments2)
+            {
+                if (segment != curve2) segment.Dispose();
             }
             return minDistance;
         }
@@ -145,9 +155,19 @@ namespace MELROLOR.BaseTools
         /// <returns>距离</returns>
         public static double DistanceBetweenArcs(Arc arc1, Arc arc2)
         {
-            // Only centers and radii are used, so each arc is measured as its full circle.
-            // Example: centers 10 apart with radii 3 and 2 give 10 - 5 = 5.
-            return arc1.Center.DistanceTo(arc2.Center) - (arc1.Radius + arc2.Radius);
+            // For two arcs that do not cross, the shortest gap is reached at an endpoint of one of
+            // them, or at each arc's point nearest the other's center, so these six points measured
+            // to the other arc cover every case, nested and concentric arcs too. Example: centers
+            // 10 apart with radii 3 and 2, each arc facing the other, give 10 - 5 = 5.
+            Point3d closestPointTo = arc1.GetClosestPointTo(arc2.Center, false);
+            Point3d closestPointTo2 = arc2.GetClosestPointTo(arc1.Center, false);
+            double distance = closestPointTo.DistanceTo(arc2.GetClosestPointTo(closestPointTo, false));
+            double distance2 = arc1.StartPoint.DistanceTo(arc2.GetClosestPointTo(arc1.StartPoint, false));
+            double distance3 = arc1.EndPoint.DistanceTo(arc2.GetClosestPointTo(arc1.EndPoint, false));
+            double distance4 = closestPointTo2.DistanceTo(arc1.GetClosestPointTo(closestPointTo2, false));
+            double distance5 = arc2.StartPoint.DistanceTo(arc1.GetClosestPointTo(arc2.StartPoint, false));
+            double distance6 = arc2.EndPoint.DistanceTo(arc1.GetClosestPointTo(arc2.EndPoint, false));
+            return Math.Min(Math.Min(Math.Min(distance, distance2), distance3), Math.Min(Math.Min(distance4, distance5), distance6));
         }
 
         /// <summary>
@@ -158,10 +178,16 @@ namespace MELROLOR.BaseTools
         /// <returns>距离</returns>
         public static double DistanceFromArcToLineSegment(Arc arc, Line line)
         {
-            // The arc's center is projected onto the segment with no extension, and the radius is
-            // taken off; Abs keeps the result positive when the segment lies inside the circle.
+            // For an arc and a segment that do not cross, the shortest gap is reached at an endpoint
+            // of one of them, or at the segment's point nearest the arc's center, so these five
+            // points measured to the other curve cover every case.
             Point3d closestPointTo = line.GetClosestPointTo(arc.Center, false);
-            return Math.Abs(arc.Center.DistanceTo(closestPointTo) - arc.Radius);
+            double distance = closestPointTo.DistanceTo(arc.GetClosestPointTo(closestPointTo, false));
+            double distance2 = line.StartPoint.DistanceTo(arc.GetClosestPointTo(line.StartPoint, false));
+            double distance3 = line.EndPoint.DistanceTo(arc.GetClosestPointTo(line.EndPoint, false));
+            double distance4 = arc.StartPoint.DistanceTo(line.GetClosestPointTo(arc.StartPoint, false));
+            double distance5 = arc.EndPoint.DistanceTo(line.GetClosestPointTo(arc.EndPoint, false));
+            return Math.Min(Math.Min(distance, distance2), Math.Min(Math.Min(distance3, distance4), distance5));
         }
 
         /// <summary>
@@ -172,10 +198,11 @@ namespace MELROLOR.BaseTools
         /// <returns>距离</returns>
         public static double DistanceFromLineToCircleSegment(Line line, Circle circle)
         {
-            // Same rule as for an arc: the center is projected onto the segment with no extension,
-            // then the radius is taken off.
+            // A segment outside the circle is measured from its point nearest the center, one inside
+            // from its endpoint farthest from the center; the other term is then negative.
             Point3d closestPointTo = line.GetClosestPointTo(circle.Center, false);
-            return Math.Abs(circle.Center.DistanceTo(closestPointTo) - circle.Radius);
+            double farthestDistance = Math.Max(circle.Center.DistanceTo(line.StartPoint), circle.Center.DistanceTo(line.EndPoint));
+            return Math.Max(circle.Center.DistanceTo(closestPointTo) - circle.Radius, circle.Radius - farthestDistance);
         }
 
         /// <summary>
@@ -187,9 +214,12 @@ namespace MELROLOR.BaseTools
         public static double DistanceFromArcToCircleSegment(Arc arc, Circle circle)
         {
             // Here the arc's own extent is honoured, since the nearest point is sought on the arc
-            // itself and not on its full circle.
+            // itself and not on its full circle. An arc inside the circle is measured from its point
+            // farthest from the center, which is its point nearest the circle's center mirrored
+            // through the arc's center; the other term is then negative.
             Point3d closestPointTo = arc.GetClosestPointTo(circle.Center, false);
-            return circle.Center.DistanceTo(closestPointTo) - circle.Radius;
+            Point3d farthestPointTo = arc.GetClosestPointTo(arc.Center + (arc.Center - circle.Center), false);
+            return Math.Max(circle.Center.DistanceTo(closestPointTo) - circle.Radius, circle.Radius - circle.Center.DistanceTo(farthestPointTo));
         }
 
         /// <summary>
@@ -200,8 +230,9 @@ namespace MELROLOR.BaseTools
         /// <returns>距离</returns>
         public static double DistanceFromCircleToCircleSegment(Circle circle1, Circle circle)
         {
-            // Example: centers 8 apart with radii 2 and 1 give 8 - 2 - 1 = 5.
-            return circle.Center.DistanceTo(circle1.Center) - circle.Radius - circle1.Radius;
+            // Example: centers 8 apart with radii 2 and 1 give 8 - 2 - 1 = 5; one circle inside the
+            // other gives the difference of the radii less the centers' distance instead.
+            return Math.Max(circle.Center.DistanceTo(circle1.Center) - circle.Radius - circle1.Radius, Math.Abs(circle.Radius - circle1.Radius) - circle.Center.DistanceTo(circle1.Center));
         }
     }
 }

@@ -136,21 +136,25 @@ namespace MELROLOR.Tests
         }
 
         [Fact]
-        public void InsertHolesPoissonFillsTheOutlineBoxWhateverTheDrawingOrder()
+        public void InsertHolesPoissonFillsTheOutlineWhereverAndHoweverItIsDrawn()
         {
-            var d = new Drawing();
-            // the first two vertices share X: the box has no width, so no holes
-            d.Type("PLINE", "0,0", "0,25", "40,25", "40,0", "C");
-            d.Type("InsertHolesPoisson", d.Last);
-            Assert.Empty(d.All<Circle>());
-            d.Type("PLINE", "0,0", "40,0", "40,-25", "0,-25", "C");
-            d.Type("InsertHolesPoisson", d.Last);
-            var centres = d.All<Circle>().Select(c => c.Center).ToList();
-            Assert.True(centres.Count > 20);
-            Assert.All(centres, c => Assert.True(c.X >= 0 && c.X <= 40 && c.Y >= -25 && c.Y <= 0));
-            for (int i = 0; i < centres.Count; i++)
-                for (int j = i + 1; j < centres.Count; j++)
-                    Assert.True(centres[i].DistanceTo(centres[j]) >= 3);
+            void Fills(Func<Point3d, bool> inside, params string[] vertices)
+            {
+                var d = new Drawing();
+                d.Type(new[] { "PLINE" }.Concat(vertices).Concat(new[] { "C" }).ToArray());
+                d.Type("InsertHolesPoisson", d.Last);
+                var centres = d.All<Circle>().Select(c => c.Center).ToList();
+                Assert.True(centres.Count > 10);
+                Assert.All(centres, c => Assert.True(inside(c), c.ToString()));
+                for (int i = 0; i < centres.Count; i++)
+                    for (int j = i + 1; j < centres.Count; j++)
+                        Assert.True(centres[i].DistanceTo(centres[j]) >= 3);
+            }
+            Fills(c => c.X >= 0 && c.X <= 40 && c.Y >= -25 && c.Y <= 0, "0,0", "40,0", "40,-25", "0,-25");
+            // clockwise, away from the origin, not a box
+            Fills(c => c.X >= 100 && c.Y >= 100 && (c.X - 100) / 40 + (c.Y - 100) / 30 <= 1, "100,100", "100,130", "140,100");
+            // two vertices joined by half circles: the circle of radius 10 round 10,0
+            Fills(c => c.DistanceTo(new Point3d(10, 0, 0)) <= 10, "0,0 1", "20,0 1");
         }
     }
 }

@@ -141,6 +141,8 @@ namespace MELROLOR.Tests
         [InlineData("0", "0", new[] { 3000.0, 7000 })]
         [InlineData("4000", "0", new[] { 7000.0 })]
         [InlineData("0", "50", new[] { 7000.0 })]
+        // both left out: the picked outline stays
+        [InlineData("8000", "0", new[] { 10000.0 })]
         public void SplitBoardLeavesOutOutlinesUnderTheMinimums(string area, string width, double[] expected)
         {
             var d = new Drawing();
@@ -149,11 +151,12 @@ namespace MELROLOR.Tests
         }
 
         [Fact]
-        public void SplitBoardAddsNothingForAnOpenChain()
+        public void SplitBoardAddsNothingForAnOpenChainAndKeepsIt()
         {
             var d = new Drawing();
             d.Type("LINE", "0,0", "100,0", "LINE", "100,0", "100,100", "LINE", "0,0", "0,100", "SplitBoard", "0", "0", "all");
-            Assert.Empty(d.Db.Entities());
+            Assert.Equal(3, d.All<Line>().Count);
+            Assert.Equal(3, d.Db.Entities().Count());
         }
 
         [Fact]

@@ -59,7 +59,7 @@ namespace MELROLOR.Tests
             var xdata = circles[1].XData.AsArray();
             Assert.Equal("xstk", xdata[0].Value);
             long now = (long)(System.DateTime.UtcNow - new System.DateTime(1970, 1, 1)).TotalSeconds;
-            Assert.InRange((long)xdata[1].Value, now - 60, now);
+            Assert.InRange(long.Parse((string)xdata[1].Value), now - 60, now);
             Assert.Equal(124, xdata[2].Value);
         }
 

@@ -30,7 +30,8 @@ namespace MELROLOR.BoardSplit
         {
         
             // Sets the global point/vector tolerance to 0.01 before splitting and equality checks
-            // run.
+            // run; the previous one is put back when the command ends.
+            Tolerance tolerance = Tolerance.Global;
             Tolerance.Global = new Tolerance(0.01, 0.01);
             // 获取所有需要切图的曲线
             PromptSelectionOptions prompt1 = new PromptSelectionOptions();
@@ -40,7 +41,7 @@ namespace MELROLOR.BoardSplit
 
             List<PointProperty> LArc = new List<PointProperty>(); //创建点属性列表
             List<Polyline> pLineTotal = new List<Polyline>();  //创建pLine包，存储曲线
-            if (entitySet.Status != PromptStatus.OK) return;
+            if (entitySet.Status != PromptStatus.OK) { Tolerance.Global = tolerance; return; }
             using (DBTrans trans = new DBTrans())
             {
                 DateTime dtStart = DateTime.Now;  //获取开始时间;
@@ -50,10 +51,12 @@ namespace MELROLOR.BoardSplit
                 if (LArc.Count < 3)
                 {
                     Env.Editor.WriteMessage("线条数不满足要求.");
+                    Tolerance.Global = tolerance;
                     return;
                 }
                 
                 pLineTotal = pLineBulid(LArc);
+                int added = 0;
                 if (pLineTotal.Count > 0)
                 {
                     //根据设置，细化切图
@@ -65,12 +68,15 @@ namespace MELROLOR.BoardSplit
                         if (!(a < minArea || dis < minSpliteWidth))
                         {
                             trans.CurrentSpace.AddEntity(pLineTotal[i]);
+                            added++;
                         }
                         
                     }
                 }
                 
-                // The picked curves are erased even when no outline was added.
+                // The picked curves are erased only when at least one outline was added, so a pick
+                // that yields none keeps the user's geometry.
+                if (added > 0)
                 for (int i = 0; i < secondCurves.Count; i++)
                 {
                     secondCurves[i].Erase();
@@ -81,6 +87,7 @@ namespace MELROLOR.BoardSplit
                 TimeSpan ts = dtEnd.Subtract(dtStart);
                 Env.Editor.WriteMessage("运行结束，耗时{0}秒.", Math.Round(ts.TotalSeconds,2));
             }
+            Tolerance.Global = tolerance;
         }
 
 

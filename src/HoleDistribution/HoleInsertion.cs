@@ -4,6 +4,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
+using MELROLOR.BaseTools;
 [assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.HoleDistribution.HoleInsertion))]
 
 namespace MELROLOR.HoleDistribution
@@ -43,28 +44,30 @@ namespace MELROLOR.HoleDistribution
                 }
 
                 // 生成孔位并嵌入到CAD中
-                List<Point2d> holePositions = GeneratePoissonHoles(contour);
+                List<Point2d> holePositions = GeneratePoissonHoles(contour, contourPolyline);
                 InsertHolesIntoCAD(holePositions, tr);
 
                 tr.Commit();
             }
         }
 
-        private static List<Point2d> GeneratePoissonHoles(List<Point2d> contour)
+        private static List<Point2d> GeneratePoissonHoles(List<Point2d> contour, Polyline contourPolyline)
         {
             List<Point2d> holePositions = new List<Point2d>();
 
             // 泊松圆盘采样参数设置
             double minimumDistance = 2 * 1.5; // 最小距离可以根据需要调整
-            // The sampling extent comes from the first three vertices, so the outline needs at
-            // least three. The sign of each value depends on the order in which the vertices were
-            // drawn.
-            double gridWidth = contour[1].X - contour[0].X; // 使用第一个点和第二个点的X坐标差值
-            double gridHeight = contour[2].Y - contour[1].Y; // 使用第二个点和第三个点的Y坐标差值
+            // The sampling extent is the outline's bounding box, arcs included, whatever the
+            // drawing order or position; samples are moved onto the box and only those inside the
+            // outline are kept.
+            Extents3d extents = contourPolyline.GeometricExtents;
+            double gridWidth = extents.MaxPoint.X - extents.MinPoint.X; // 外包框宽度
+            double gridHeight = extents.MaxPoint.Y - extents.MinPoint.Y; // 外包框高度
 
             // 使用泊松圆盘采样算法生成点
             PoissonDiskSampler sampler = new PoissonDiskSampler(minimumDistance, gridWidth, gridHeight);
-            holePositions = sampler.GenerateSamples();
+            holePositions = sampler.GenerateSamples().ConvertAll(p => new Point2d(p.X + extents.MinPoint.X, p.Y + extents.MinPoint.Y))
+                .FindAll(p => CurveOperationtools.IsPointInsidePolyline(contourPolyline, new Point3d(p.X, p.Y, 0)));
 
             // 处理边缘平滑化
             SmoothEdges(contour, holePositions);

@@ -12,7 +12,7 @@ namespace MELROLOR.HoleDistribution
         private double minimumDistance;
         private double width;
         private double height;
-        // 宽高的正负随绘制方向而定：按绝对值采样，返回前按符号翻转
+        // 宽高可为负：按绝对值采样，返回前按符号翻转
         private int signX;
         private int signY;
         // 每个活动点最多尝试的候选点数

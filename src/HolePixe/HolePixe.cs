@@ -91,7 +91,7 @@ namespace MELROLOR.HolePixe
                     resultList[0].Count, resultList.Count, minCirR, maxCirR);
                 // The bitmap takes its width from the first row only, so SetPixel on a longer
                 // later row would go out of range.
-                BItmap userMsgPic = new BItmap(resultList[0].Count, resultList.Count);
+                using BItmap userMsgPic = new BItmap(resultList[0].Count, resultList.Count);
                 // With all widths within 0.01 the scaling would divide by near zero, so the
                 // picture becomes two-tone: zero width is white, anything else is black.
                 if (maxCirR - minCirR < 0.01)
@@ -132,7 +132,8 @@ namespace MELROLOR.HolePixe
                         }
                     }
                 }
-                Application.ShowModalDialog(new HolePixeShow(userMsgPic));
+                using HolePixeShow pixeShow = new HolePixeShow(userMsgPic);
+                Application.ShowModalDialog(pixeShow);
             }
         }
     }

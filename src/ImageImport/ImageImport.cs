@@ -30,7 +30,7 @@ namespace MELROLOR.ImageImport
                 dlg.Filter = "图片文件 (*.jpg;*.png;*.bmp)|*.jpg;*.png;*.bmp";
                 if (dlg.ShowDialog() != DialogResult.OK) return;
 
-                Bitmap img = new Bitmap(dlg.FileName);
+                using Bitmap img = new Bitmap(dlg.FileName);
                 int imgWidth = img.Width;
                 int imgHeight = img.Height;
                 double pixelSize = 1.0;

@@ -64,7 +64,7 @@ namespace MELROLOR.ImageImport
                 if (per.Status != PromptStatus.OK) { return; }
                 ObjectId imageId = per.ObjectId;
                 RasterImage tmpRaster= tr.GetObject<RasterImage>(imageId, OpenMode.ForWrite,false);
-                Bitmap bImage = new Bitmap(tmpRaster.Path);
+                using Bitmap bImage = new Bitmap(tmpRaster.Path);
                 // Inverting the picture's pixel-to-model transform maps a model point back into
                 // pixel space, so a hole's centre can be looked up in the bitmap.
                 Matrix3d mat =  tmpRaster.PixelToModelTransform.Inverse();
@@ -81,13 +81,16 @@ namespace MELROLOR.ImageImport
                     pt=pt.TransformBy(mat);
                     int xpix=ptToPix(pt.X);
                     int ypix=ptToPix(pt.Y);
+                    // 孔心不在图片上的孔不映射
+                    if (xpix < 0 || ypix < 0 || xpix >= bImage.Width || ypix >= bImage.Height)
+                        continue;
                     IColor ic = bImage.GetPixel(xpix,ypix);
                     Color h_color=Color.FromRgb(ic.R,ic.G,ic.B);
                     holes[i].Color=h_color;
                     using (ResultBuffer rb=new ResultBuffer())
                     {
                         rb.Add(new TypedValue(1001,_appName));
-                        rb.Add(new TypedValue(1000,eaTime));
+                        rb.Add(new TypedValue(1000,eaTime.ToString()));
 
                         // Integer grey level using weights 30/59/11 per hundred, e.g. RGB
                         // 200,100,50 gives (6000+5900+550)/100 = 124.
@@ -108,10 +111,9 @@ namespace MELROLOR.ImageImport
 
         static int ptToPix(double v)
         {
-            // Truncates toward zero and drops the sign, so -3.7 becomes 3; a point outside the
-            // picture still gives a non-negative index, and GetPixel throws if that index is past
-            // the bitmap's width or height.
-            return Math.Abs((int)v);
+            // Rounds down, so -3.7 becomes -4; a point left of or above the picture gives a
+            // negative index, which the caller skips like one past the bitmap's width or height.
+            return (int)Math.Floor(v);
         }
     }
 

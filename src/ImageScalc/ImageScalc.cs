@@ -56,7 +56,7 @@ namespace MELROLOR.ImageScalc
                 }
 
                 sameY = pconts.OrderByDescending(o => o.centerPt.Y).ToList();
-                var translate_cop = tr.GetObject<Entity>(sameY[0].cuId, OpenMode.ForWrite).Clone() as Entity;
+                using var translate_cop = tr.GetObject<Entity>(sameY[0].cuId, OpenMode.ForWrite).Clone() as Entity;
                 var translate_cp = sameY[0].centerPt;
                 // Scaling by the inverse of the top hole's width gives the template unit width, so
                 // a later Scale by an interpolated width yields a hole of exactly that width.

@@ -55,6 +55,18 @@ namespace MELROLOR.Tests
         }
 
         [Fact]
+        public void KjjStretchesTowardAStartPointLeftOfOrBelowTheBase()
+        {
+            var d = new Drawing();
+            d.Type("CIRCLE", "50,5", "1", "CIRCLE", "0,5", "1", "kjj", "w", "h", "all", "100,0", "0,0", "-20,0");
+            // the start hole reaches the end point, the one halfway moves half as far
+            Assert.Equal(new[] { 40.0, -20.0 }, d.All<Circle>().Select(c => Math.Round(c.Center.X, 9)));
+            var e = new Drawing();
+            e.Type("CIRCLE", "5,50", "1", "CIRCLE", "5,0", "1", "kjj", "w", "v", "all", "0,100", "0,0", "0,-20");
+            Assert.Equal(new[] { 40.0, -20.0 }, e.All<Circle>().Select(c => Math.Round(c.Center.Y, 9)));
+        }
+
+        [Fact]
         public void KjjScalesAllSpacingFromAMeasuredPair()
         {
             var d = new Drawing();

@@ -65,6 +65,23 @@ namespace MELROLOR.Tests
         }
 
         [Fact]
+        public void HlAsksAgainForASpacingNotAboveZeroAndSpreadsWithoutDoubleHoles()
+        {
+            var d = new Drawing();
+            var output = d.Type("LINE", "0,0", "100,0", "hl", "7", "1", "0", "-5", "25", "j");
+            Assert.Contains("值必须非零", output);
+            // four gaps of 25: the last step lands on the end hole, which is drawn once
+            Assert.Equal(new[] { 0.0, 25, 50, 75, 100 }, d.All<Circle>().Select(c => Math.Round(c.Center.X, 6)).OrderBy(x => x));
+
+            var e = new Drawing();
+            e.Type("CIRCLE", "0,0", "10", "hl", "7", "1", "10", "j");
+            // a circle ends at its start: six holes 60 degrees apart, none twice
+            var holes = e.All<Circle>().Skip(1).Select(c => $"{Math.Round(c.Center.X, 6)},{Math.Round(c.Center.Y, 6)}").ToList();
+            Assert.Equal(6, holes.Distinct().Count());
+            Assert.Equal(6, holes.Count);
+        }
+
+        [Fact]
         public void BreakCurveAddsRedPiecesAndKeepsTheOriginals()
         {
             var d = new Drawing();

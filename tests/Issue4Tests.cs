@@ -177,14 +177,28 @@ namespace MELROLOR.Tests
         }
 
         [Fact]
+        public void TzkjAndHoleDrawTakeACircleUnderTheRadiusLimitForAHole()
+        {
+            // the limit is radius 50; a circle of radius 40 has an area above 50 squared
+            var input = Circles("50,50 40").Concat(Rect(0, 0, 100, 100)).ToArray();
+            var d = new Drawing();
+            var rows = Dialog(d, f => f.Controls.OfType<ListView>().Sum(l => l.Items.Count), input.Concat(new[] { "TZKJ", "all" }).ToArray());
+            Assert.Equal(1, rows);
+            var e = new Drawing();
+            // border 0..100 scaled by 6 into the 600 x 600 window: the circle's centre is black (a hole), not grey (border)
+            var px = Dialog(e, f => Pixels(f, new Point(300, 300)), input.Concat(new[] { "holedraw", "", "all" }).ToArray());
+            Assert.Equal(new[] { 0 }, px);
+        }
+
+        [Fact]
         public void HoleDrawShowsHolesInsideTheBorderAndLeavesTheDrawingUnchanged()
         {
             var d = new Drawing();
-            var input = Rect(0, 0, 100, 60).Concat(Circles("20,20 5"))
+            var input = Rect(0, 0, 100, 100).Concat(Circles("20,20 5"))
                 .Concat(new[] { "PLINE", "50,35", "70,35 1", "70,45", "50,45 1", "C", "LIST" }).ToArray();
             var before = d.Type(input);
-            // border 0..100 x 0..60 scaled by 6 into the 600 x 600 window, Y turned down
-            Func<double, double, Point> at = (x, y) => new Point((int)(x * 6), (int)((60 - y) * 6));
+            // border 0..100 x 0..100 scaled by 6 into the 600 x 600 window, Y turned down
+            Func<double, double, Point> at = (x, y) => new Point((int)(x * 6), (int)((100 - y) * 6));
             var px = Dialog(d, f => Pixels(f, at(20, 20), at(60, 40), at(73, 40), at(80, 40), at(40, 50)), "holedraw", "", "all");
             // holes black (the slot's round end on the right too), border grey
             Assert.Equal(new int[] { 0, 0, 0, Color.LightGray.R, Color.LightGray.R }, px);

@@ -10,7 +10,7 @@ namespace MELROLOR.BaseTools
     public static class SettingsXmlFun
     {
         /// <summary>
-        /// 获得孔半径上限，面积小于其平方的视为孔，大于的视为边框
+        /// 获得孔半径上限，面积小于以其为半径的圆面积的视为孔，大于的视为边框
         /// </summary>
         public static double getRadiusLimtSize()
         {

@@ -36,7 +36,13 @@ namespace MELROLOR.CurveSmooth
                 {
                     // Each polyline's vertices become fit points with order 1 and fit tolerance 1,
                     // so the spline passes near every vertex; arc bulges are not carried over.
-                    Spline splineTmp = new Spline(trans.GetObject<Polyline>(returnResult.Value[index].ObjectId).GetPoints().ToCollection(), 1, 1);
+                    // Read through Curve, so old-style 2D/3D polylines work too: a polyline's
+                    // parameter is its vertex index, and a closed one ends back at vertex 0.
+                    Curve pl = trans.GetObject<Curve>(returnResult.Value[index].ObjectId);
+                    Point3dCollection pts = new Point3dCollection();
+                    for (int i = 0; i < (int)pl.EndParam + (pl.Closed ? 0 : 1); i++)
+                        pts.Add(pl.GetPointAtParameter(i));
+                    Spline splineTmp = new Spline(pts, 1, 1);
                     trans.CurrentSpace.AddEntity(splineTmp);
                 }
             }

@@ -22,9 +22,8 @@ namespace MELROLOR.HoleDraw
         [CommandMethod("holedraw")]
         public static void holeDraw()
         {
-            // Squared so it can be compared against curve area; a circle of radius r has area πr²,
-            // so this threshold falls between radii r and about 0.56r.
-            double radiusLimtSize = Math.Pow(SettingsXmlFun.getRadiusLimtSize(), 2); //半径大于该值的孔或者边框
+            // The area of a circle of the limit radius, so it can be compared against curve area.
+            double radiusLimtSize = Math.PI * Math.Pow(SettingsXmlFun.getRadiusLimtSize(), 2); //半径大于该值的孔或者边框
             BoundingInfo box = new BoundingInfo(); //孔的包围盒
             List<Curve> curves = new List<Curve>();
             List<Curve> areaCurves = new List<Curve>();//边框
@@ -212,6 +211,9 @@ namespace MELROLOR.HoleDraw
                         polCurves.Add(item);
                     }
                     GraphicsPath pa = GraphicsOperationTools.CurvesToGraphicsPath(CurveOperationtools.CurveToOrder(polCurves, Tolerance.Global, true), Tolerance.Global);
+                    // The path holds its own copy of the segments, so they are freed here.
+                    foreach (DBObject item in objs)
+                        item.Dispose();
                     // Closed so that the figure fills as an area, even if the last segment ends
                     // just short of the start.
                     pa.CloseFigure();

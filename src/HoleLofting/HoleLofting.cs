@@ -60,7 +60,8 @@ namespace MELROLOR.HoleLofting
                 return;
             double radius = rad.Value;
             // 指定间距
-            PromptDoubleResult pr = Env.Editor.GetDouble("请输入孔间距");
+            // Zero and negative spacings are refused at the prompt, so the loops below always end.
+            PromptDoubleResult pr = Env.Editor.GetDouble(new PromptDoubleOptions("请输入孔间距") { AllowZero = false, AllowNegative = false });
             if (pr.Status != PromptStatus.OK)
                 return;
             // 指定排布方式  固定孔距还是平均分布
@@ -85,6 +86,8 @@ namespace MELROLOR.HoleLofting
                     double dist2 = pr.Value;
                     Curve cur = tr.GetObject<Curve>(ssPrompt.Value[i].ObjectId, OpenMode.ForRead);
                     double distance = 0;
+                    // The loop below places holes up to this distance along the curve.
+                    double lastDist = cur.GetLength();
 
                     // O 均布长度时
                     if (pKeyRes.StringResult == "j")
@@ -98,12 +101,16 @@ namespace MELROLOR.HoleLofting
                         dist2 = cur.GetLength() / n;
                         // Adds a hole at the end point, because accumulated floating-point steps
                         // can overshoot the length and the loop below may then skip the last
-                        // position.
-                        tr.CurrentSpace.AddEntity(new Circle(cur.EndPoint, Vector3d.ZAxis, radius));                        
+                        // position; the loop stops half a gap short of the end (but always places
+                        // the start hole), so it adds no second hole there either. A curve that
+                        // ends where it starts, such as a circle, has its end hole at the start.
+                        lastDist = Math.Max(0, lastDist - dist2 / 2);
+                        if (!cur.EndPoint.IsEqualTo(cur.StartPoint))
+                            tr.CurrentSpace.AddEntity(new Circle(cur.EndPoint, Vector3d.ZAxis, radius));
                     }
 
                     //固定孔距
-                    while (distance <= cur.GetLength())
+                    while (distance <= lastDist)
                     {
                         // 第一步 创建实体
                         Point3d ptx = cur.GetPointAtDist(distance);
@@ -111,8 +118,6 @@ namespace MELROLOR.HoleLofting
                         Circle circle = new Circle(ptx, Vector3d.ZAxis, radius);                        
                         // 第二步 插入实体
                         tr.CurrentSpace.AddEntity(circle);
-                        // A spacing of zero or less never advances past the length, so the loop
-                        // does not end.
                         distance += dist2;
                     }
                 }                

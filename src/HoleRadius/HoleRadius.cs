@@ -36,7 +36,7 @@ namespace MELROLOR.HoleRadius
         public static void tzkj()
         {
             //获得面积阈值,小于该阈值的都视为孔,单位㎡无论是pl,pline,circil都是面积
-            double CirArea = Math.Pow(SettingsXmlFun.getRadiusLimtSize(), 2);
+            double CirArea = Math.PI * Math.Pow(SettingsXmlFun.getRadiusLimtSize(), 2);
             // 选择圆
             List<Curve> CurveLineList = new List<Curve>();
             //编辑字典
@@ -70,8 +70,8 @@ namespace MELROLOR.HoleRadius
                 {
                     Curve curvelin = tr.GetObject<Curve>(psr.Value[i].ObjectId)
                                 ;
-                    // This uses a strict less-than, so a shape whose area equals the limit squared
-                    // is not counted as a hole.
+                    // This uses a strict less-than, so a shape whose area equals that of a circle
+                    // of the limit radius is not counted as a hole.
                     if (curvelin.Area < CirArea)
                         CurveLineList.Add(curvelin);
                 }
@@ -90,15 +90,15 @@ namespace MELROLOR.HoleRadius
                     if (curveLin.GetType() == typeof(Circle))
                     {
                     }
-                    else if (curveLin.GetType() == typeof(Polyline))//多段线类型
+                    else if (curveLin.GetType() != typeof(Ellipse))//多段线类型
                     {
-                        var p =(Polyline)curveLin;
- 
-                        bulgeNum = p.NumberOfVertices;//bug 数,并不是顶点数,因为顶点会重顶点,或者有伪bug
-                        Point3d startPoint = p.GetPoint3dAt(0);
+                        // Read through Curve, so old-style 2D/3D polylines count too: a polyline's
+                        // parameter is its vertex index, and a closed one ends back at vertex 0.
+                        bulgeNum = (int)curveLin.EndParam + (curveLin.Closed ? 0 : 1);//bug 数,并不是顶点数,因为顶点会重顶点,或者有伪bug
+                        Point3d startPoint = curveLin.StartPoint;
                         // A closing vertex that repeats the start point is dropped, so a square
                         // drawn with 5 vertices still counts as 4.
-                        if (startPoint.IsEqualTo(p.GetPoint3dAt(bulgeNum - 1)))
+                        if (startPoint.IsEqualTo(curveLin.GetPointAtParameter(bulgeNum - 1)))
                             bulgeNum--;
                     }
                     BoundingInfo bi = curveLin.GetBoundingBoxEx();

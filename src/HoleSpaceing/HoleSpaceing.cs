@@ -98,18 +98,19 @@ namespace MELROLOR.HoleSpaceing
                         double wide, end;
                         if (WH)
                         {
-                            // The base-to-start distance is the reference length and the
-                            // start-to-end offset is the stretch, so each hole moves by its own
+                            // The base-to-start offset is the reference length and the
+                            // start-to-end offset is the stretch, both signed, so a start point
+                            // left of (or below) the base works alike; each hole moves by its own
                             // offset from the base times end/wide. Example: base X 0, start X 100,
                             // end X 120 gives sizePer 0.2, so a hole centred at X 50 moves +10 and
                             // one at X 100 moves +20. A start point on the base line along the
                             // chosen axis makes wide zero and the ratio infinite or NaN.
-                            wide = Math.Abs(originalPoint.X - firstPt.X);
+                            wide = firstPt.X - originalPoint.X;
                             end = secondPt.X - firstPt.X;
                         }
                         else
                         {
-                            wide = Math.Abs(originalPoint.Y - firstPt.Y);
+                            wide = firstPt.Y - originalPoint.Y;
                             end = secondPt.Y - firstPt.Y;
                         }
                         double sizePer = end / wide;

@@ -48,7 +48,8 @@ namespace MELROLOR.Tests
         [Theory]
         [InlineData("0,0 10,0 10,10 0,10", true, 5, 5, true, true)]
         [InlineData("0,0 10,0 10,10 0,10", true, 15, 5, true, false)]
-        [InlineData("0,0 10,0 10,10 0,10", true, 10, 10, false, true)]   // on a vertex: inside regardless of onBoundary
+        [InlineData("0,0 10,0 10,10 0,10", true, 10, 10, true, true)]    // on a vertex, counted
+        [InlineData("0,0 10,0 10,10 0,10", true, 10, 10, false, false)]  // on a vertex, not counted
         [InlineData("0,0 10,0 10,10 0,10", true, 10, 5, true, true)]     // on an edge, counted
         [InlineData("0,0 10,0 10,10 0,10", true, 10, 5, false, false)]   // on an edge, not counted
         [InlineData("5,0 10,5 5,10 0,5", true, 2, 5, false, true)]       // ray through one vertex toggles once
@@ -68,6 +69,9 @@ namespace MELROLOR.Tests
         [InlineData("0,0 10,0,-1 10,10 0,10", 3, 5, true)]
         [InlineData("0,0 10,0 10,5 20,5 20,10 0,10", 5, 5, true)]         // edge on the ray, boundary crosses
         [InlineData("0,0 10,0 10,5 20,5 20,0 30,0 30,10 0,10", 5, 5, true)] // edge on the ray, boundary touches
+        [InlineData("5,0 10,5 5,10 0,5", 2, 5, true)]                     // ray through a vertex, boundary crosses
+        [InlineData("5,0 10,5,0.2 5,10 0,5", 2, 5, true)]                 // the same, an arc leaving the vertex
+        [InlineData("0,0 10,0 10,10 5,5 0,10", 2, 5, true)]               // ray through a vertex, boundary touches
         public void IsPointInsidePolylineRules(string pl, double x, double y, bool inside)
             => Assert.Equal(inside, IsPointInsidePolyline(Pl(pl), P(x, y)));
 
@@ -97,6 +101,15 @@ namespace MELROLOR.Tests
                 var mid = s.GetPointAtParameter((a + b) / 2);
                 Assert.True(pl.GetClosestPointTo(mid, false).DistanceTo(mid) <= 0.3 + 1e-9, $"piece {i}");
             }
+        }
+
+        [Fact]
+        public void CurveToPolyLineKeepsStraightPiecesStraight()
+        {
+            var pl = CurveToPolyLine(Pl("0,0,1 0,10 -20,10", false), 4);
+            Near(P(-20, 10), pl.EndPoint);
+            Assert.Equal(0, pl.GetBulgeAt(pl.NumberOfVertices - 2));
+            Assert.Equal(0, CurveToPolyLine(new Line(P(0, 0), P(10, 0)), 2).GetBulgeAt(0));
         }
 
         [Fact]
@@ -156,6 +169,9 @@ namespace MELROLOR.Tests
             var r = CurveOperationtools.CurvesplitOperation(line, new List<Curve> { Cv("L 3 -1 3 1"), Cv("L 7 -1 7 1"), Cv("L 2 -1 4 1"), Cv("L 0 5 10 5") });
             Assert.Equal(new double[] { 3, 4, 3 }, r.Select(c => c.GetLength()), new Tol());
             Assert.Same(line, Assert.Single(CurveOperationtools.CurvesplitOperation(line, new List<Curve> { Cv("L 0 5 10 5") })));
+            // the open polyline crosses at 3 (already collected) and again at 7
+            r = CurveOperationtools.CurvesplitOperation(line, new List<Curve> { Cv("L 3 -1 3 1"), Pl("3,-1 3,1 7,1 7,-1", false) });
+            Assert.Equal(new double[] { 3, 4, 3 }, r.Select(c => c.GetLength()), new Tol());
         }
 
         [Fact]
@@ -205,6 +221,18 @@ namespace MELROLOR.Tests
                 var arc = Assert.IsType<Arc>(Assert.Single(ents));
                 Assert.Equal(N(added).Select(R), new[] { arc.StartAngle, arc.EndAngle }, new Tol());
             }
+        }
+
+        // Three arcs merge into one; a pass leaves the arcs it merged to later passes, so it ends.
+        [Fact]
+        public void ArcOutRepeatEndsWhenAPassMergesTwice()
+        {
+            var d = new Drawing();
+            Curve a = Cv("A 0 0 10 30 210"), b = Cv("A 0 0 10 330 30"), c = Cv("A 0 0 10 330 90");
+            var del = d.Db.ArcOutRepeat(new LinkedList<Curve>(new[] { a, b, c }));
+            Assert.Subset(new HashSet<Curve>(del), new HashSet<Curve> { a, b, c });
+            var arc = Assert.Single(d.All<Arc>(), e => !del.Contains(e));
+            Assert.Equal(new[] { R(330), R(210) }, new[] { arc.StartAngle, arc.EndAngle }, new Tol());
         }
 
         [Fact]

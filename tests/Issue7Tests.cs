@@ -53,6 +53,16 @@ namespace MELROLOR.Tests
         }
 
         [Fact]
+        public void LoadingAgainRefillsTheExistingMenu()
+        {
+            new Drawing();
+            CheckFun.ClearUserFile();
+            new AcadHost.CommandTable().Load(typeof(FoldBarApp).Assembly);
+            var menu = ((AcadMenuGroups)Autodesk.AutoCAD.ApplicationServices.Application.MenuGroups).MenuBar.Single();
+            Assert.Equal(new[] { "开启侧边菜单", null, "版本更新", null, "访问官网" }, menu.Items.Select(i => i.Label));
+        }
+
+        [Fact]
         public void ShowMenuOpensThePaintedFoldBar()
         {
             new Drawing().Type("showMenu");

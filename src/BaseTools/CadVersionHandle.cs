@@ -36,7 +36,7 @@ namespace MELROLOR.BaseTools
             var newmenu = LateBinding.Invoke(menus, "Item", "信手调孔"); 
             while (Convert.ToInt32(LateBinding.GetProperty(newmenu, "Count")) > 0) 
             {
-                LateBinding.Invoke(LateBinding.Invoke(LateBinding.Invoke(newmenu, "item", 0), "Item", 0), "delete");
+                LateBinding.Invoke(LateBinding.Invoke(newmenu, "item", 0), "delete");
             }
             LateBinding.Invoke(newmenu, "AddMenuItem", 0, "开启侧边菜单", "\u0003_showMenu ");
             LateBinding.Invoke(newmenu, "AddSeparator", 7);

@@ -36,6 +36,7 @@ namespace MELROLOR.BaseTools
             foreach (Curve c in objCols)
             {
                 CurveLength += c.GetDistAtPoint(c.EndPoint);
+                c.Dispose();
             }
             return CurveLength;
         }
@@ -170,14 +171,11 @@ namespace MELROLOR.BaseTools
                 CadVersionHandle.H_IntersectWith(curve, crv, Intersect.OnBothOperands, pt);
                 if (pt.Count > 0)
                 {
-                    // Once one point of this crossing curve lies within 0.01 of a collected point,
-                    // the remaining points of that curve are skipped; the matching point itself is
-                    // still added.
-                    bool flagReapte = true;
+                    // A point of this crossing curve within 0.01 of a collected point is skipped;
+                    // its other points are still added.
                     foreach (Point3d p3 in pt)
                     {
-                        if (!flagReapte)
-                            break;
+                        bool flagReapte = true;
                         for (int k = 0; k < pc.Count; k++)
                         {
                             if (BaseTool.GetDistanceBetweenTwoPoint(p3, pc[k]) < 0.01)
@@ -186,7 +184,8 @@ namespace MELROLOR.BaseTools
                                 break;
                             }
                         }
-                        pc.Add(p3);
+                        if (flagReapte)
+                            pc.Add(p3);
                     }
                 }
             }
@@ -360,8 +359,13 @@ namespace MELROLOR.BaseTools
                     Circle c2 = new Circle(c1, Vector3d.ZAxis, r1);
                     bool flagreapte = false;
                     LinkedListNode<Curve> j = i.Next;
-                    while (j != null)
+                    // Arcs merged in this pass are appended after end and wait for later passes;
+                    // merging them again here would append copies without end.
+                    end = arcs.Last;
+                    bool pastEnd = false;
+                    while (j != null && !pastEnd)
                     {
+                        pastEnd = j == end;
                         Point3d c2f = ((Arc)j.Value).Center;
                         double r2 = ((Arc)j.Value).Radius;
                         // Only arcs sharing centre and radius within 0.001 are compared.
@@ -542,6 +546,9 @@ namespace MELROLOR.BaseTools
 
                     InterPtCollection.Clear();
                     CadVersionHandle.H_IntersectWith(lineVerti, lineVerti2, Intersect.ExtendBoth, InterPtCollection);
+                    // Parallel normals never meet: the piece is straight and keeps bulge 0.
+                    if (InterPtCollection.Count == 0)
+                        break;
 
                     // The Z sign of this cross product gives the turning direction, which chooses
                     // the arc's start and end angles and the bulge sign.
@@ -731,11 +738,11 @@ namespace MELROLOR.BaseTools
                 double x2 = pts[i + 1].X;
                 double y2 = pts[i + 1].Y;
 
-                // A point on a vertex counts as inside even when onBoundary is false, since this
-                // check ignores that flag.
+                // A point on a vertex is on the boundary, so it counts as inside only when
+                // onBoundary is set.
                 if (Eq(x1, px) && Eq(y1, py) || Eq(x2, px) && Eq(y2, py))
                 {
-                    isHave = true;
+                    isHave = onBoundary;
                     break;
                 }
 
@@ -797,6 +804,7 @@ namespace MELROLOR.BaseTools
                 Point3d pt = polyline.GetPoint3dAt(i);
                 Point3d pt2 = polyline.GetPoint3dAt((i + 1) % polyline.NumberOfVertices);
                 if (pt.GetDistanceBetweenTwoPoint(pt2) < 0.01) continue;
+                Point3d ptPrev = polyline.GetPoint3dAt((polyline.NumberOfVertices + i - 1) % polyline.NumberOfVertices);
                 if (polyline.GetSegmentType(i) == Autodesk.AutoCAD.DatabaseServices.SegmentType.Line)
                 {
                     if (IsRayAndSegmentCoincident(ray, new Line(pt, pt2)))
@@ -820,9 +828,14 @@ namespace MELROLOR.BaseTools
                     {
                         foreach (Point3d p3d in p3C)
                         {
-                            // Crossings within 0.01 of either segment end are not counted, so a
-                            // crossing at a vertex adds nothing from either segment.
+                            // Crossings within 0.01 of either segment end are not counted as such;
+                            // a crossing at the start vertex counts once, here, when the vertices
+                            // before and after it lie on opposite sides of the ray.
                             if (!IsIntersectionOnVertex(p3d, pt) && !IsIntersectionOnVertex(p3d, pt2))
+                            {
+                                intersections++;
+                            }
+                            else if (IsIntersectionOnVertex(p3d, pt) && (ptPrev.Y - pt.Y) * (pt2.Y - pt.Y) < 0)
                             {
                                 intersections++;
                             }
@@ -875,6 +888,10 @@ namespace MELROLOR.BaseTools
                         foreach (Point3d p3d in p3C)
                         {
                             if (!IsIntersectionOnVertex(p3d, pt) && !IsIntersectionOnVertex(p3d, pt2))
+                            {
+                                intersections++;
+                            }
+                            else if (IsIntersectionOnVertex(p3d, pt) && (ptPrev.Y - pt.Y) * (pt2.Y - pt.Y) < 0)
                             {
                                 intersections++;
                             }

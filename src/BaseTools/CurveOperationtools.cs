@@ -805,6 +805,9 @@ namespace MELROLOR.BaseTools
                 Point3d pt2 = polyline.GetPoint3dAt((i + 1) % polyline.NumberOfVertices);
                 if (pt.GetDistanceBetweenTwoPoint(pt2) < 0.01) continue;
                 Point3d ptPrev = polyline.GetPoint3dAt((polyline.NumberOfVertices + i - 1) % polyline.NumberOfVertices);
+                // The boundary crosses the ray at pt when the vertices before and after it lie on
+                // opposite sides of the ray.
+                bool crossesAtStart = (ptPrev.Y - pt.Y) * (pt2.Y - pt.Y) < 0;
                 if (polyline.GetSegmentType(i) == Autodesk.AutoCAD.DatabaseServices.SegmentType.Line)
                 {
                     if (IsRayAndSegmentCoincident(ray, new Line(pt, pt2)))
@@ -829,13 +832,13 @@ namespace MELROLOR.BaseTools
                         foreach (Point3d p3d in p3C)
                         {
                             // Crossings within 0.01 of either segment end are not counted as such;
-                            // a crossing at the start vertex counts once, here, when the vertices
-                            // before and after it lie on opposite sides of the ray.
+                            // a crossing at the start vertex counts once, here, when the boundary
+                            // crosses there.
                             if (!IsIntersectionOnVertex(p3d, pt) && !IsIntersectionOnVertex(p3d, pt2))
                             {
                                 intersections++;
                             }
-                            else if (IsIntersectionOnVertex(p3d, pt) && (ptPrev.Y - pt.Y) * (pt2.Y - pt.Y) < 0)
+                            else if (crossesAtStart && IsIntersectionOnVertex(p3d, pt))
                             {
                                 intersections++;
                             }
@@ -891,7 +894,7 @@ namespace MELROLOR.BaseTools
                             {
                                 intersections++;
                             }
-                            else if (IsIntersectionOnVertex(p3d, pt) && (ptPrev.Y - pt.Y) * (pt2.Y - pt.Y) < 0)
+                            else if (crossesAtStart && IsIntersectionOnVertex(p3d, pt))
                             {
                                 intersections++;
                             }

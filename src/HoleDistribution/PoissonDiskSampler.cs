@@ -12,19 +12,14 @@ namespace MELROLOR.HoleDistribution
         private double minimumDistance;
         private double width;
         private double height;
-        // 宽高可为负：按绝对值采样，返回前按符号翻转
-        private int signX;
-        private int signY;
         // 每个活动点最多尝试的候选点数
         private const int maxAttempts = 30;
 
         public PoissonDiskSampler(double minimumDistance, double width, double height)
         {
             this.minimumDistance = minimumDistance;
-            this.width = Math.Abs(width);
-            this.height = Math.Abs(height);
-            signX = Math.Sign(width);
-            signY = Math.Sign(height);
+            this.width = width;
+            this.height = height;
         }
 
         /// <summary>
@@ -90,7 +85,7 @@ namespace MELROLOR.HoleDistribution
                 if (!found)
                     active.RemoveAt(index);
             }
-            return samples.ConvertAll(p => new Point2d(p.X * signX, p.Y * signY));
+            return samples;
         }
     }
 }

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace MELROLOR.Tests
 {
-    public class Issue7Tests
+    public class MenuAndUserLoginTests
     {
         private static Form Palette => System.Windows.Forms.Application.OpenForms.Cast<Form>().SingleOrDefault(f => f.Visible && f.Controls.OfType<ModernFoldBar>().Any());
 

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace MELROLOR.Tests
 {
-    public class Issue5Tests
+    public class FreeFormUVDeformTests
     {
         private static string H(int index) => (7 + index).ToString("X");
 

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace MELROLOR.Tests
 {
-    public class Issue6Tests
+    public class ImageAndJigTests
     {
         /// <summary>A 4 x 2 picture: top row red, green, blue, white; bottom row black, (200,100,50), grey, yellow.</summary>
         private static string Picture()

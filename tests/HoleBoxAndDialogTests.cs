@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MELROLOR.Tests
 {
-    public class Issue4Tests
+    public class HoleBoxAndDialogTests
     {
         /// <summary>Runs the input while a timer waits for a dialog the command opens, reads it, then closes it.</summary>
         private static T Dialog<T>(Drawing d, Func<Form, T> read, params string[] input)

@@ -9,11 +9,11 @@ using Xunit;
 
 namespace MELROLOR.Tests
 {
-    public class Issue3Tests
+    public class CurveCommandsTests
     {
         private static void Near(Point3d expected, Point3d actual) => Assert.True(expected.DistanceTo(actual) < 1e-6, $"{expected} != {actual}");
 
-        // --- one test per job ---
+        // --- the curve and board commands, run from the host ---
 
         [Fact]
         public void InterpolateSplinesDrawsTheInnerBlendsOnly()

@@ -438,7 +438,7 @@ namespace MELROLOR.BaseTools
                                         Arc c = (Arc)id.GetObject(OpenMode.ForWrite);
                                         arcs.AddLast(c);
                                     }
-                                    a1 = (Arc)t;
+                                    a1 = t;
                                     break;
                                 // Two or more gaps mean the arcs do not form one connected arc, so
                                 // they are left as they are.
@@ -561,14 +561,14 @@ namespace MELROLOR.BaseTools
                         Point3d ptn = curve.GetPointAtParameter(parameter);
                         // When the curve's midpoint lies more than 0.3 from the fitted arc, a
                         // midpoint parameter is inserted and the shorter piece is fitted again.
-                        if ((((Curve)arc2).GetClosestPointTo(ptn, false)).GetDistanceBetweenTwoPoint(ptn) > 0.3)
+                        if ((arc2.GetClosestPointTo(ptn, false)).GetDistanceBetweenTwoPoint(ptn) > 0.3)
                         {
                             ParameterCollection.Insert(i + 1, parameter);
                             between = true;
                         }
                         else
                         {
-                            bulge = BulgeFromCurve(((Curve)arc2), false);
+                            bulge = BulgeFromCurve(arc2, false);
                         }
                     }
                     else
@@ -576,14 +576,14 @@ namespace MELROLOR.BaseTools
                         arc2 = new Arc(InterPtCollection[0], InterPtCollection[0].DistanceTo(ptnow), BaseTool.AngleFromXAxis(ptnow2, InterPtCollection[0]), BaseTool.AngleFromXAxis(ptnow, InterPtCollection[0]));
                         double parameter = (ParameterCollection[i + 1] - ParameterCollection[i]) / 2 + ParameterCollection[i];
                         Point3d ptn = curve.GetPointAtParameter(parameter);
-                        if ((((Curve)arc2).GetClosestPointTo(ptn, false)).GetDistanceBetweenTwoPoint(ptn) > 0.3)
+                        if ((arc2.GetClosestPointTo(ptn, false)).GetDistanceBetweenTwoPoint(ptn) > 0.3)
                         {
                             ParameterCollection.Insert(i + 1, parameter);
                             between = true;
                         }
                         else
                         {
-                            bulge = BulgeFromCurve(((Curve)arc2), true);
+                            bulge = BulgeFromCurve(arc2, true);
                         }
                     }
 
@@ -644,7 +644,7 @@ namespace MELROLOR.BaseTools
         {
             Polyline py = new Polyline();
             Curve chaCurve = curve[0];
-            py.AddVertexAt(py.NumberOfVertices, BaseTool.Point3dTo2d(chaCurve.StartPoint), CurveOperationtools.BulgeFromCurve((Curve)chaCurve, false), 0, 0);
+            py.AddVertexAt(py.NumberOfVertices, BaseTool.Point3dTo2d(chaCurve.StartPoint), CurveOperationtools.BulgeFromCurve(chaCurve, false), 0, 0);
             py.AddVertexAt(py.NumberOfVertices, BaseTool.Point3dTo2d(chaCurve.EndPoint), 0, 0, 0);
             curve.Remove(chaCurve);
 
@@ -661,7 +661,7 @@ namespace MELROLOR.BaseTools
                         {
                             // A curve reached at its end point is walked backwards, so its bulge
                             // sign is flipped.
-                            double bulge = CurveOperationtools.BulgeFromCurve((Curve)cv, cv.EndPoint == pEnd);
+                            double bulge = CurveOperationtools.BulgeFromCurve(cv, cv.EndPoint == pEnd);
                             py.SetBulgeAt(py.NumberOfVertices - 1, bulge);
                             if (cv.StartPoint == pEnd)
                                 pEnd = cv.EndPoint;
@@ -693,7 +693,7 @@ namespace MELROLOR.BaseTools
                 // An arc crossing 0 degrees has its start moved back by 2*pi, e.g. start 350 and
                 // end 10 degrees give a 20 degree sweep.
                 if (arc.StartAngle > arc.EndAngle) // 跨过0度
-                    start = arc.StartAngle - 8 * Math.Atan(1);
+                    start = arc.StartAngle - 2 * Math.PI;
                 else
                     start = arc.StartAngle;
 

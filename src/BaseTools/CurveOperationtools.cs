@@ -20,25 +20,25 @@ namespace MELROLOR.BaseTools
         /// <param name="curve"></param>
         public static double CurveLength(this Curve curve)
         {
-            double CurveLength = 0;
+            double total = 0;
             // The parameter span is cut into four equal parts; a span under 0.001 returns zero
             // without measuring.
-            double length = (curve.EndParam - curve.StartParam) / 4;
-            if (length < 0.001)
-                return CurveLength;
+            double paramStep = (curve.EndParam - curve.StartParam) / 4;
+            if (paramStep < 0.001)
+                return total;
             Point3dCollection p3DC = new Point3dCollection();
-            p3DC.Add(curve.GetPointAtParameter(curve.StartParam + length));
-            p3DC.Add(curve.GetPointAtParameter(curve.StartParam + 2 * length));
-            p3DC.Add(curve.GetPointAtParameter(curve.StartParam + 3 * length));
+            p3DC.Add(curve.GetPointAtParameter(curve.StartParam + paramStep));
+            p3DC.Add(curve.GetPointAtParameter(curve.StartParam + 2 * paramStep));
+            p3DC.Add(curve.GetPointAtParameter(curve.StartParam + 3 * paramStep));
             // Splitting at three interior parameters yields up to four pieces whose own lengths
             // are summed.
             DBObjectCollection objCols = curve.GetSplitCurves(p3DC);
             foreach (Curve c in objCols)
             {
-                CurveLength += c.GetDistAtPoint(c.EndPoint);
+                total += c.GetDistAtPoint(c.EndPoint);
                 c.Dispose();
             }
-            return CurveLength;
+            return total;
         }
         /// <summary>
         /// 求交点(去除重复)

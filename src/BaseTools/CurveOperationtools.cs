@@ -175,16 +175,16 @@ namespace MELROLOR.BaseTools
                     // its other points are still added.
                     foreach (Point3d p3 in pt)
                     {
-                        bool flagReapte = true;
+                        bool isNew = true;
                         for (int k = 0; k < pc.Count; k++)
                         {
                             if (BaseTool.GetDistanceBetweenTwoPoint(p3, pc[k]) < 0.01)
                             {
-                                flagReapte = false;
+                                isNew = false;
                                 break;
                             }
                         }
-                        if (flagReapte)
+                        if (isNew)
                             pc.Add(p3);
                     }
                 }

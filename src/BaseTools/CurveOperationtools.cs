@@ -240,22 +240,22 @@ namespace MELROLOR.BaseTools
                 // Z is flattened so lines at different elevations are compared in plan.
                 Line line = new Line(i.Value.StartPoint.Point3dZToZero(), i.Value.EndPoint.Point3dZToZero());
                 double angle1 = line.Angle;
-                Point3d p31 = line.GetPointAtDist(line.Length / 2);
-                Line li = new Line();
-                bool flagreapte = false;
+                Point3d mid1 = line.GetPointAtDist(line.Length / 2);
+                Line joined = new Line();
+                bool merged = false;
                 LinkedListNode<Curve> j = i.Next;
                 while (j != null)
                 {
                     Line line2 = new Line(j.Value.StartPoint.Point3dZToZero(), j.Value.EndPoint.Point3dZToZero());
-                    Point3d p32 = line2.GetPointAtDist(line2.Length / 2);
+                    Point3d mid2 = line2.GetPointAtDist(line2.Length / 2);
                     //容差
                     Tolerance tol = new Tolerance(0.0001, 0.0001);
                     // The midpoint offset must run along the line's direction, which means the two
                     // lines are collinear.
-                    if ((p31 - p32).IsParallelTo((line.StartPoint - line.EndPoint), tol) || p31 == p32)
+                    if ((mid1 - mid2).IsParallelTo((line.StartPoint - line.EndPoint), tol) || mid1 == mid2)
                     {
                         if ((line.StartPoint - line.EndPoint).IsParallelTo((line2.StartPoint - line2.EndPoint),tol)
-                            && (p31.DistanceTo(p32) - (line.Length + line2.Length) / 2 < 0.0001))
+                            && (mid1.DistanceTo(mid2) - (line.Length + line2.Length) / 2 < 0.0001))
                         {
                             if (!_repeat.Contains(j.Value))
                             {
@@ -285,19 +285,19 @@ namespace MELROLOR.BaseTools
                                 ls =
                                     l.OrderBy(p => p.Y).ToList();
                             }
-                            li = new Line(ls[0], ls[3]);
-                            p31 = li.GetPointAtDist(li.Length / 2);
+                            joined = new Line(ls[0], ls[3]);
+                            mid1 = joined.GetPointAtDist(joined.Length / 2);
                             // The merged line replaces the current one so later lines are tested
                             // against the combined extent.
-                            line = li;
-                            flagreapte = true;
+                            line = joined;
+                            merged = true;
                             continue;
                         }
                     }
 
                     j = j.Next;
                 }
-                if (flagreapte)
+                if (merged)
                 {
                     if (!_repeat.Contains(i.Value))
                     {
@@ -307,7 +307,7 @@ namespace MELROLOR.BaseTools
                     // it is itself tested again later.
                     using (DBTrans tr = new DBTrans())
                     {
-                        var id = tr.CurrentSpace.AddEntity(li);
+                        var id = tr.CurrentSpace.AddEntity(joined);
                         Curve c = (Curve)id.GetObject(OpenMode.ForWrite);
                         set1.AddLast(c);
                     }

@@ -356,8 +356,8 @@ namespace MELROLOR.BaseTools
                     double r1 = a1.Radius;
                     Point3d s1 = a1.StartPoint;
                     Point3d e1 = a1.EndPoint;
-                    Circle c2 = new Circle(c1, Vector3d.ZAxis, r1);
-                    bool flagreapte = false;
+                    Circle circle = new Circle(c1, Vector3d.ZAxis, r1);
+                    bool merged = false;
                     LinkedListNode<Curve> j = i.Next;
                     // Arcs merged in this pass are appended after end and wait for later passes;
                     // merging them again here would append copies without end.
@@ -366,16 +366,16 @@ namespace MELROLOR.BaseTools
                     while (j != null && !pastEnd)
                     {
                         pastEnd = j == end;
-                        Point3d c2f = ((Arc)j.Value).Center;
+                        Point3d c2 = ((Arc)j.Value).Center;
                         double r2 = ((Arc)j.Value).Radius;
                         // Only arcs sharing centre and radius within 0.001 are compared.
-                        if (Math.Abs(c1.DistanceTo(c2f)) < 0.001 && Math.Abs(r1 - r2) < 0.001)
+                        if (Math.Abs(c1.DistanceTo(c2)) < 0.001 && Math.Abs(r1 - r2) < 0.001)
                         {
                             List<double> doub = new List<double>();
-                            doub.Add(c2.GetParameterAtPoint(((Arc)j.Value).StartPoint));
-                            doub.Add(c2.GetParameterAtPoint(((Arc)j.Value).EndPoint));
-                            doub.Add(c2.GetParameterAtPoint(a1.StartPoint));
-                            doub.Add(c2.GetParameterAtPoint(a1.EndPoint));
+                            doub.Add(circle.GetParameterAtPoint(((Arc)j.Value).StartPoint));
+                            doub.Add(circle.GetParameterAtPoint(((Arc)j.Value).EndPoint));
+                            doub.Add(circle.GetParameterAtPoint(a1.StartPoint));
+                            doub.Add(circle.GetParameterAtPoint(a1.EndPoint));
 
                             // Exactly equal parameters are removed so the circle is not split
                             // twice at one point.
@@ -390,8 +390,8 @@ namespace MELROLOR.BaseTools
                                 }
                             }
                             doub.Sort();
-                            DBObjectCollection curves = c2.GetSplitCurves(new Autodesk.AutoCAD.Geometry.DoubleCollection(doub.ToArray()));
-                            List<Curve> vs = new List<Curve>();
+                            DBObjectCollection curves = circle.GetSplitCurves(new Autodesk.AutoCAD.Geometry.DoubleCollection(doub.ToArray()));
+                            List<Curve> gaps = new List<Curve>();
                             foreach (Curve cv in curves)
                             {
                                 Point3d p = cv.GetPointAtDist(((Arc)cv).Length / 2);
@@ -400,10 +400,10 @@ namespace MELROLOR.BaseTools
                                 if (BaseTool.GetDistanceBetweenTwoPoint(i.Value.GetClosestPointTo(p, false), p) > 0.001
                                     && BaseTool.GetDistanceBetweenTwoPoint(j.Value.GetClosestPointTo(p, false), p) > 0.001)
                                 {
-                                    vs.Add(cv);
+                                    gaps.Add(cv);
                                 }
                             }
-                            switch (vs.Count)
+                            switch (gaps.Count)
                             {
                                 // No gap remains, so the two arcs together cover the full circle,
                                 // which is added as a new circle.
@@ -411,14 +411,14 @@ namespace MELROLOR.BaseTools
                                     //两个弧重合
                                     LinkedListNode<Curve> k = j.Next;
                                     Delcurves.Add(j.Value);
-                                    Originalcurves.Add(c2);
+                                    Originalcurves.Add(circle);
                                     using (DBTrans tr = new DBTrans())
                                     {
-                                        var id = tr.CurrentSpace.AddEntity(c2);
+                                        var id = tr.CurrentSpace.AddEntity(circle);
                                         Circle c = (Circle)id.GetObject(OpenMode.ForWrite);
                                         circles.Add(c);
                                     }
-                                    flagreapte = true;
+                                    merged = true;
                                     arcs.Remove(j);
                                     j = k;
                                     break;
@@ -429,9 +429,9 @@ namespace MELROLOR.BaseTools
                                     if (!Delcurves.Contains(j.Value))
                                         Delcurves.Add(j.Value);
                                     arcs.Remove(j);
-                                    flagreapte = true;
+                                    merged = true;
                                     j = k;
-                                    Arc t = new Arc(c1, r1, ((Arc)vs[0]).EndAngle, ((Arc)vs[0]).StartAngle);
+                                    Arc t = new Arc(c1, r1, ((Arc)gaps[0]).EndAngle, ((Arc)gaps[0]).StartAngle);
                                     using (DBTrans tr = new DBTrans())
                                     {
                                         var id = tr.CurrentSpace.AddEntity(t);
@@ -452,7 +452,7 @@ namespace MELROLOR.BaseTools
                             j = j.Next;
                         }
                     }
-                    if (flagreapte)
+                    if (merged)
                         Delcurves.Add(i.Value);
                     i = i.Next;
                 }

@@ -611,12 +611,12 @@ namespace MELROLOR.BaseTools
             vs.Add(curves[0]);
             // The input list is changed: every curve taken into the result is removed from it.
             curves.Remove(curves[0]);
-            int getCurvesFlag = curves.Count + 1;
+            int countBefore = curves.Count + 1;
             // The loop stops once a pass links no curve, so a broken chain returns only the part
             // connected to the first curve.
-            while (curves.Count > 0 && curves.Count < getCurvesFlag)
+            while (curves.Count > 0 && curves.Count < countBefore)
             {
-                getCurvesFlag = curves.Count;
+                countBefore = curves.Count;
                 foreach (Curve cv in curves)
                 {
                     // Ends are compared exactly with ==, so the tol and close arguments take no
@@ -643,16 +643,16 @@ namespace MELROLOR.BaseTools
         public static Polyline CurvesToPolyLine(List<Curve> curve)
         {
             Polyline py = new Polyline();
-            Curve chaCurve = curve[0];
-            py.AddVertexAt(py.NumberOfVertices, BaseTool.Point3dTo2d(chaCurve.StartPoint), CurveOperationtools.BulgeFromCurve(chaCurve, false), 0, 0);
-            py.AddVertexAt(py.NumberOfVertices, BaseTool.Point3dTo2d(chaCurve.EndPoint), 0, 0, 0);
-            curve.Remove(chaCurve);
+            Curve first = curve[0];
+            py.AddVertexAt(py.NumberOfVertices, BaseTool.Point3dTo2d(first.StartPoint), CurveOperationtools.BulgeFromCurve(first, false), 0, 0);
+            py.AddVertexAt(py.NumberOfVertices, BaseTool.Point3dTo2d(first.EndPoint), 0, 0, 0);
+            curve.Remove(first);
 
-            Point3d pEnd = chaCurve.EndPoint;
-            int getcurveflag = curve.Count + 1;
-            while (curve.Count > 0 && curve.Count < getcurveflag)
+            Point3d pEnd = first.EndPoint;
+            int countBefore = curve.Count + 1;
+            while (curve.Count > 0 && curve.Count < countBefore)
             {
-                getcurveflag = curve.Count;
+                countBefore = curve.Count;
 
                 foreach (Curve cv in curve)
                 {
@@ -675,7 +675,7 @@ namespace MELROLOR.BaseTools
                 }
             }
             // If any curve could not be linked the polyline is disposed but still returned.
-            if (curve.Count >= getcurveflag)
+            if (curve.Count >= countBefore)
                 py.Dispose();
             return py;
         }

@@ -722,7 +722,7 @@ namespace MELROLOR.BaseTools
 
             var pts = new Point3dCollection();
             pl.GetStretchPoints(pts);
-            bool isHave = false;
+            bool inside = false;
 
             double px = p.X;
             double py = p.Y;
@@ -742,7 +742,7 @@ namespace MELROLOR.BaseTools
                 // onBoundary is set.
                 if (Eq(x1, px) && Eq(y1, py) || Eq(x2, px) && Eq(y2, py))
                 {
-                    isHave = onBoundary;
+                    inside = onBoundary;
                     break;
                 }
 
@@ -753,24 +753,24 @@ namespace MELROLOR.BaseTools
                 {
                     // Inverse slope dx/dy, used to find where the edge crosses the horizontal line
                     // through the point, e.g. edge (0,0)-(2,4) at py=1 gives xt = 0 + 1*0.5 = 0.5.
-                    double xinters = (x2 - x1) / (y2 - y1); // 分母唯一可能为0
+                    double inverseSlope = (x2 - x1) / (y2 - y1); // 分母唯一可能为0
                     double diffy = py - y1;
-                    double xt = x1 + diffy * xinters;
+                    double xt = x1 + diffy * inverseSlope;
 
                     if (Eq(xt, px) && onBoundary)
                     {
-                        isHave = true;
+                        inside = true;
                         break;
                     }
 
                     // Only crossings to the right of the point flip the parity, so an odd number
                     // of right-hand crossings means inside.
                     if (xt > px)
-                        isHave = !isHave;
+                        inside = !inside;
                 }
             }
 
-            return isHave;
+            return inside;
         }
         /// <summary>
         /// 判断点是否在多段线的边界线上

@@ -848,10 +848,10 @@ namespace MELROLOR.BaseTools
                 }
                 else if (polyline.GetSegmentType(i) == Autodesk.AutoCAD.DatabaseServices.SegmentType.Arc)
                 {
-                    CircularArc3d SeSp = polyline.GetArcSegmentAt(i);
-                    Point3d center = SeSp.Center;
-                    Point3d ptStart = SeSp.StartPoint;
-                    Point3d ptEnd = SeSp.EndPoint;
+                    CircularArc3d arcSegment = polyline.GetArcSegmentAt(i);
+                    Point3d center = arcSegment.Center;
+                    Point3d ptStart = arcSegment.StartPoint;
+                    Point3d ptEnd = arcSegment.EndPoint;
 
                     double startAngle = Math.Atan2(ptStart.Y - center.Y, ptStart.X - center.X);
                     double endAngle = Math.Atan2(ptEnd.Y - center.Y, ptEnd.X - center.X);
@@ -882,7 +882,7 @@ namespace MELROLOR.BaseTools
                             endAngle += 2 * Math.PI;
                     }
 
-                    Arc arc = new Arc(center, SeSp.Radius, startAngle, endAngle);
+                    Arc arc = new Arc(center, arcSegment.Radius, startAngle, endAngle);
 
                     Point3dCollection p3C = new Point3dCollection();
                     CadVersionHandle.H_IntersectWith(arc, ray, Intersect.OnBothOperands, p3C);

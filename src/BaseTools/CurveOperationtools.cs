@@ -942,12 +942,12 @@ namespace MELROLOR.BaseTools
         /// <returns></returns>
         public static double GetParameterOnCurveSafe(Curve curve, Point3d p, int sampleCount = 100)
         {
-            Point3d p2d = curve.GetClosestPointTo(p, false);
+            Point3d closest = curve.GetClosestPointTo(p, false);
             try
             {
                 // The closest point lies on the curve, so this usually succeeds; failure falls
                 // back to sampling.
-                return curve.GetParameterAtPoint(p2d);
+                return curve.GetParameterAtPoint(closest);
             }
             catch { }
             double start = curve.StartParam;
@@ -962,7 +962,7 @@ namespace MELROLOR.BaseTools
                 // wins, so precision is limited by the sample spacing.
                 double t = start + (end - start) * i / sampleCount;
                 Point3d pt = curve.GetPointAtParameter(t);
-                double dist = pt.GetDistanceBetweenTwoPoint(p2d);
+                double dist = pt.GetDistanceBetweenTwoPoint(closest);
 
                 if (dist < minDist)
                 {

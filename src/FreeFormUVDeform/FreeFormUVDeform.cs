@@ -58,23 +58,23 @@ namespace MELROLOR.FreeFormUVDeform
                 CleanPolyline(pl);
                 // Offset the frame by 30 both ways and keep the smaller result below, so holes are
                 // later mapped into the frame's inner outline.
-                DBObjectCollection dBObjectCollection = pl.GetOffsetCurves(30);
-                DBObjectCollection dBObjectCollection1 = pl.GetOffsetCurves(-30);
+                DBObjectCollection plusOffsets = pl.GetOffsetCurves(30);
+                DBObjectCollection minusOffsets = pl.GetOffsetCurves(-30);
                 List<Polyline> offsetPoly = new List<Polyline>();
-                foreach (var item in dBObjectCollection)
+                foreach (var item in plusOffsets)
                 {
                     offsetPoly.Add((Polyline)item);
                 }
-                foreach (var item in dBObjectCollection1)
+                foreach (var item in minusOffsets)
                 {
                     offsetPoly.Add((Polyline)item);
                 }
-                var maxplnew = offsetPoly.OrderBy(p => p.Area).FirstOrDefault();
+                var smallestOffset = offsetPoly.OrderBy(p => p.Area).FirstOrDefault();
                 // A frame is kept only when an offset comes out smaller than the frame itself. If
                 // neither offset shrinks it, the frame is dropped.
-                if (maxplnew != null && maxplnew.Area < pl.Area)
+                if (smallestOffset != null && smallestOffset.Area < pl.Area)
                 {
-                    pl = maxplnew;
+                    pl = smallestOffset;
                     plAreaFilters.Add(pl);
                 }
             }

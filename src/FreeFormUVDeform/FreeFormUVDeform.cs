@@ -383,10 +383,10 @@ namespace MELROLOR.FreeFormUVDeform
                 double minY1 = minY;
                 double maxY1 = minY + bp.V_total;
                 minY = maxY1;
-                var fB0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b0Pts, t));
-                var fB1 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b1Pts, t));
-                var fL0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.l0Pts, t));
-                var fR0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.r0Pts, t));
+                var sideB0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b0Pts, t));
+                var sideB1 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b1Pts, t));
+                var sideL0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.l0Pts, t));
+                var sideR0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.r0Pts, t));
 				using (DBTrans tr = new DBTrans())
 				{
 					foreach (var h in tempSrcHoles)
@@ -395,7 +395,7 @@ namespace MELROLOR.FreeFormUVDeform
 						// box by interpolating the four sampled sides.
 						var uv = UVTools.MapToSourceUV_Box(h.Center, minU, maxU, minY1, maxY1); // 归一化
 						double u = uv[0], v = uv[1];
-						var result = UVTools.MapToTargetUV(u, v, fB0, fB1, fL0, fR0);
+						var result = UVTools.MapToTargetUV(u, v, sideB0, sideB1, sideL0, sideR0);
 						Point3d newCenter = new Point3d(result.Pt.X, result.Pt.Y, 0);
 						// 创建macro2、3 Macro模式
 						switch (h.Type)
@@ -472,17 +472,17 @@ namespace MELROLOR.FreeFormUVDeform
                 double maxU_ = maxU;
                 double minY_ = minY;
                 double maxY_ = maxY;
-                var fB0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b0Pts, t));
-                var fB1 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b1Pts, t));
-                var fL0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.l0Pts, t));
-                var fR0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.r0Pts, t));
+                var sideB0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b0Pts, t));
+                var sideB1 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b1Pts, t));
+                var sideL0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.l0Pts, t));
+                var sideR0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.r0Pts, t));
                 using (DBTrans tr = new DBTrans())
                 {
                     foreach (var h in tempSrcHoles)
                     {
                         var uv = UVTools.MapToSourceUV_Box(h.Center, minU_, maxU_, minY_, maxY_); // 归一化
                         double u = uv[0], v = uv[1];
-                        var result = UVTools.MapToTargetUV(u, v, fB0, fB1, fL0, fR0);
+                        var result = UVTools.MapToTargetUV(u, v, sideB0, sideB1, sideL0, sideR0);
                         Point3d newCenter = new Point3d(result.Pt.X, result.Pt.Y, 0);
                         // 创建macro2、3 Macro模式
                         switch (h.Type)
@@ -535,16 +535,16 @@ namespace MELROLOR.FreeFormUVDeform
             // The right edge narrows to the last hole actually taken, so the holes fill the box
             // width.
             maxX = tempSrcHoles.Max(h => h.Center.X);
-            var fB0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b0Pts, t));
-            var fB1 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b1Pts, t));
-            var fL0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.l0Pts, t));
-            var fR0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.r0Pts, t));
+            var sideB0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b0Pts, t));
+            var sideB1 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b1Pts, t));
+            var sideL0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.l0Pts, t));
+            var sideR0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.r0Pts, t));
             using (DBTrans tr = new DBTrans())
             {
                 foreach (var h in tempSrcHoles)
                 {
                     var uv = UVTools.MapToSourceUV_Box(h.Center, minX, maxX, minY, maxY); // 归一化
-                    var result = UVTools.MapToTargetUV(uv[0], uv[1], fB0, fB1, fL0, fR0);
+                    var result = UVTools.MapToTargetUV(uv[0], uv[1], sideB0, sideB1, sideL0, sideR0);
                     Point3d newCenter = new Point3d(result.Pt.X, result.Pt.Y, 0);
                     // 创建macro2、3 Macro模式
                     switch (h.Type)
@@ -586,17 +586,17 @@ namespace MELROLOR.FreeFormUVDeform
             {
                 return;
             }
-            var fB0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b0Pts, t));
-            var fB1 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b1Pts, t));
-            var fL0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.l0Pts, t));
-            var fR0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.r0Pts, t));
+            var sideB0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b0Pts, t));
+            var sideB1 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b1Pts, t));
+            var sideL0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.l0Pts, t));
+            var sideR0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.r0Pts, t));
             using (DBTrans tr = new DBTrans())
             {
                 foreach (var h in tempSrcHoles)
                 {
                     var uv = UVTools.MapToSourceUV_Box(h.Center, minX, maxX, minY, maxY); // 归一化
                     double u = uv[0], v = uv[1];
-                    var result = UVTools.MapToTargetUV(u, v, fB0, fB1, fL0, fR0);
+                    var result = UVTools.MapToTargetUV(u, v, sideB0, sideB1, sideL0, sideR0);
                     Point3d newCenter = new Point3d(result.Pt.X, result.Pt.Y, 0);
                     // 创建macro2、3 Macro模式
                     switch (h.Type)

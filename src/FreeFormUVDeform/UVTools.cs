@@ -66,20 +66,20 @@ namespace MELROLOR.FreeFormUVDeform
         /// 由四边插值求 (u, v) 的目标点; Angle 为源 X 轴(u 向)在该处映射后的方向角
         /// </summary>
         public static (Point2d Pt, double Angle) MapToTargetUV(double u, double v,
-            Func<double, Point2d> fB0, Func<double, Point2d> fB1, Func<double, Point2d> fL0, Func<double, Point2d> fR0)
+            Func<double, Point2d> sideB0, Func<double, Point2d> sideB1, Func<double, Point2d> sideL0, Func<double, Point2d> sideR0)
         {
-            Point2d pt = Coons(u, v, fB0, fB1, fL0, fR0);
-            Vector2d du = Coons(Math.Min(u + 1e-3, 1), v, fB0, fB1, fL0, fR0) - Coons(Math.Max(u - 1e-3, 0), v, fB0, fB1, fL0, fR0);
+            Point2d pt = Coons(u, v, sideB0, sideB1, sideL0, sideR0);
+            Vector2d du = Coons(Math.Min(u + 1e-3, 1), v, sideB0, sideB1, sideL0, sideR0) - Coons(Math.Max(u - 1e-3, 0), v, sideB0, sideB1, sideL0, sideR0);
             return (pt, Math.Atan2(du.Y, du.X));
         }
 
         private static Point2d Coons(double u, double v,
-            Func<double, Point2d> fB0, Func<double, Point2d> fB1, Func<double, Point2d> fL0, Func<double, Point2d> fR0)
+            Func<double, Point2d> sideB0, Func<double, Point2d> sideB1, Func<double, Point2d> sideL0, Func<double, Point2d> sideR0)
         {
-            Vector2d edges = fB0(u).GetAsVector() * (1 - v) + fB1(u).GetAsVector() * v
-                + fL0(v).GetAsVector() * (1 - u) + fR0(v).GetAsVector() * u;
-            Vector2d corners = fB0(0).GetAsVector() * ((1 - u) * (1 - v)) + fB0(1).GetAsVector() * (u * (1 - v))
-                + fB1(0).GetAsVector() * ((1 - u) * v) + fB1(1).GetAsVector() * (u * v);
+            Vector2d edges = sideB0(u).GetAsVector() * (1 - v) + sideB1(u).GetAsVector() * v
+                + sideL0(v).GetAsVector() * (1 - u) + sideR0(v).GetAsVector() * u;
+            Vector2d corners = sideB0(0).GetAsVector() * ((1 - u) * (1 - v)) + sideB0(1).GetAsVector() * (u * (1 - v))
+                + sideB1(0).GetAsVector() * ((1 - u) * v) + sideB1(1).GetAsVector() * (u * v);
             return new Point2d(edges.X - corners.X, edges.Y - corners.Y);
         }
     }

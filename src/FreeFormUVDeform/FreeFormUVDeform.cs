@@ -362,12 +362,12 @@ namespace MELROLOR.FreeFormUVDeform
                 // 若物料Y向包络矩形高度大于格子高度, 分块绘制
                 var minY = vRangeSrcHoles.Min(h => h.Center.Y);
                 var maxY = minY + bp.V_total;
-                var tempSrcHoles = vRangeSrcHoles.Where(h => h.Center.Y >= minY - 0.01 && h.Center.Y < maxY + 0.01).ToList();
-                vRangeSrcHoles = vRangeSrcHoles.Except(tempSrcHoles).ToList();
+                var bandHoles = vRangeSrcHoles.Where(h => h.Center.Y >= minY - 0.01 && h.Center.Y < maxY + 0.01).ToList();
+                vRangeSrcHoles = vRangeSrcHoles.Except(bandHoles).ToList();
                 // V_total is overwritten on the shared boxPar with the band's real height. For
                 // example, a box height of 500 whose highest hole in the band sits at minY+480
                 // becomes 480, so the band stretches to fill the box.
-                bp.V_total = tempSrcHoles.Max(h => h.Center.Y) - minY;
+                bp.V_total = bandHoles.Max(h => h.Center.Y) - minY;
 
                 Line ln1 = new Line(new Point3d(minU_in, minY ,0), new Point3d(maxU_in, minY ,0));
                 Line ln2 = new Line(new Point3d(minU_in, (minY + bp.V_total),0), new Point3d(maxU_in, (minY  + bp.V_total),0));
@@ -389,7 +389,7 @@ namespace MELROLOR.FreeFormUVDeform
                 var sideR0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.r0Pts, t));
 				using (DBTrans tr = new DBTrans())
 				{
-					foreach (var h in tempSrcHoles)
+					foreach (var h in bandHoles)
 					{
 						// Normalize the centre within the source band, then place it in the target
 						// box by interpolating the four sampled sides.
@@ -454,18 +454,18 @@ namespace MELROLOR.FreeFormUVDeform
 
                 // TakeWhile stops at the first hole beyond the boundary. Only a leading run is
                 // taken, so holes are expected in ascending X.
-                List<SrcHole> tempSrcHoles = SrcHoles.TakeWhile(h => h.Center.X <= boundary).ToList();
+                List<SrcHole> columnHoles = SrcHoles.TakeWhile(h => h.Center.X <= boundary).ToList();
                 // The column leaves the list, holes above the box included, so the next box starts
                 // at the next column.
-                SrcHoles = SrcHoles.Skip(tempSrcHoles.Count).ToList();
+                SrcHoles = SrcHoles.Skip(columnHoles.Count).ToList();
                 // The column's right edge is the last hole taken, so the mapped holes span the
                 // full width of the box.
-                double maxU = tempSrcHoles.Last().Center.X;
+                double maxU = columnHoles.Last().Center.X;
                 // X方向有截取掉的格子，需要将该格子作为起点，Y方向的上下边界再次拆分,2025521
-                tempSrcHoles = tempSrcHoles.Where(h => h.Center.Y >= minY - 0.01 && h.Center.Y < maxY + 0.01).ToList();
+                columnHoles = columnHoles.Where(h => h.Center.Y >= minY - 0.01 && h.Center.Y < maxY + 0.01).ToList();
 
                 // -----局部参数------
-                maxY = tempSrcHoles.Max(h => h.Center.Y);
+                maxY = columnHoles.Max(h => h.Center.Y);
 
                 // 方法预备
                 double minU_ = minU;
@@ -478,7 +478,7 @@ namespace MELROLOR.FreeFormUVDeform
                 var sideR0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.r0Pts, t));
                 using (DBTrans tr = new DBTrans())
                 {
-                    foreach (var h in tempSrcHoles)
+                    foreach (var h in columnHoles)
                     {
                         var uv = UVTools.MapToSourceUV_Box(h.Center, minU_, maxU_, minY_, maxY_); // 归一化
                         double u = uv[0], v = uv[1];
@@ -520,28 +520,28 @@ namespace MELROLOR.FreeFormUVDeform
             // U截取
             var minX = uRangeSrcHoles.Min(h => h.Center.X);
             var maxX = minX + bp.U_total;
-            var tempSrcHoles = uRangeSrcHoles.Where(h => h.Center.X >= minX - 0.01 && h.Center.X < maxX + 0.01).ToList();
+            var columnHoles = uRangeSrcHoles.Where(h => h.Center.X >= minX - 0.01 && h.Center.X < maxX + 0.01).ToList();
 
-            foreach(var h in tempSrcHoles)
+            foreach(var h in columnHoles)
             {
                 uRangeSrcHoles.Remove(h);
             }
             // An empty column draws nothing. The list has already been cleaned of its holes by
             // this point.
-            if(tempSrcHoles.Count == 0)
+            if(columnHoles.Count == 0)
             {
                 return;
             }
             // The right edge narrows to the last hole actually taken, so the holes fill the box
             // width.
-            maxX = tempSrcHoles.Max(h => h.Center.X);
+            maxX = columnHoles.Max(h => h.Center.X);
             var sideB0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b0Pts, t));
             var sideB1 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b1Pts, t));
             var sideL0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.l0Pts, t));
             var sideR0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.r0Pts, t));
             using (DBTrans tr = new DBTrans())
             {
-                foreach (var h in tempSrcHoles)
+                foreach (var h in columnHoles)
                 {
                     var uv = UVTools.MapToSourceUV_Box(h.Center, minX, maxX, minY, maxY); // 归一化
                     var result = UVTools.MapToTargetUV(uv[0], uv[1], sideB0, sideB1, sideL0, sideR0);
@@ -574,15 +574,15 @@ namespace MELROLOR.FreeFormUVDeform
             // Only holes inside the given rectangle are drawn, with 0.01 tolerance on each edge.
             // They are removed from the caller's list first, so overlapping cells never draw the
             // same hole twice.
-            var tempSrcHoles = holes.Where(
+            var cellHoles = holes.Where(
                 h => h.Center.X >= minX - 0.01 && h.Center.X < maxX + 0.01 &&
                 h.Center.Y >= minY - 0.01 && h.Center.Y < maxY + 0.01).ToList();
 
-            foreach (var h in tempSrcHoles)
+            foreach (var h in cellHoles)
             {
                 holes.Remove(h);
             }
-            if (tempSrcHoles.Count == 0)
+            if (cellHoles.Count == 0)
             {
                 return;
             }
@@ -592,7 +592,7 @@ namespace MELROLOR.FreeFormUVDeform
             var sideR0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.r0Pts, t));
             using (DBTrans tr = new DBTrans())
             {
-                foreach (var h in tempSrcHoles)
+                foreach (var h in cellHoles)
                 {
                     var uv = UVTools.MapToSourceUV_Box(h.Center, minX, maxX, minY, maxY); // 归一化
                     double u = uv[0], v = uv[1];

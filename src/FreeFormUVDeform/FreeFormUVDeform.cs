@@ -468,10 +468,6 @@ namespace MELROLOR.FreeFormUVDeform
                 maxY = columnHoles.Max(h => h.Center.Y);
 
                 // 方法预备
-                double minU_ = minU;
-                double maxU_ = maxU;
-                double minY_ = minY;
-                double maxY_ = maxY;
                 var sideB0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b0Pts, t));
                 var sideB1 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.b1Pts, t));
                 var sideL0 = new Func<double, Point2d>(t => UVTools.LerpPolyline(bp.l0Pts, t));
@@ -480,7 +476,7 @@ namespace MELROLOR.FreeFormUVDeform
                 {
                     foreach (var h in columnHoles)
                     {
-                        var uv = UVTools.MapToSourceUV_Box(h.Center, minU_, maxU_, minY_, maxY_); // 归一化
+                        var uv = UVTools.MapToSourceUV_Box(h.Center, minU, maxU, minY, maxY); // 归一化
                         double u = uv[0], v = uv[1];
                         var result = UVTools.MapToTargetUV(u, v, sideB0, sideB1, sideL0, sideR0);
                         Point3d newCenter = new Point3d(result.Pt.X, result.Pt.Y, 0);

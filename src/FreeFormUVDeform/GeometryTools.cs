@@ -251,23 +251,22 @@ namespace MELROLOR.FreeFormUVDeform
             int[] vs = all.Where(j => j != edgeU0 && j != edgeU1).ToArray();
 
             // 沿 guideDir 正向为“深入图案方向”
-            Vector2d forwardDir = guideDir;
-            Vector2d perp = forwardDir.GetPerpendicularVector();
+            Vector2d perp = guideDir.GetPerpendicularVector();
 
             // Assumes all holds exactly two indices besides edgeU0 and edgeU1.
             int idxA = vs[0];
             int idxB = vs[1];
 
-            var mid0 = segs[idxA].GetPoint2dAt(0);
-            var mid1= segs[idxA].GetPoint2dAt(segs[idxA].NumberOfVertices - 1);
+            var startA = segs[idxA].GetPoint2dAt(0);
+            var endA= segs[idxA].GetPoint2dAt(segs[idxA].NumberOfVertices - 1);
             // This is the midpoint of the segment's endpoints, not of its length, so a bent edge
             // gives a chord midpoint.
-            var midPt0 = new Point2d((mid0.X + mid1.X) / 2.0, (mid0.Y + mid1.Y) / 2.0);
+            var midPt0 = new Point2d((startA.X + endA.X) / 2.0, (startA.Y + endA.Y) / 2.0);
 
 
-            var mid2 = segs[idxB].GetPoint2dAt(0);
-            var mid3 = segs[idxB].GetPoint2dAt(segs[idxB].NumberOfVertices - 1);
-            var midPt1 = new Point2d((mid2.X + mid3.X) / 2.0, (mid2.Y + mid3.Y) / 2.0);
+            var startB = segs[idxB].GetPoint2dAt(0);
+            var endB = segs[idxB].GetPoint2dAt(segs[idxB].NumberOfVertices - 1);
+            var midPt1 = new Point2d((startB.X + endB.X) / 2.0, (startB.Y + endB.Y) / 2.0);
 
 
             // Signed distance of each chord midpoint from the guide line, measured along its

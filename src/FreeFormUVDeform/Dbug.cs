@@ -24,9 +24,9 @@ namespace MELROLOR.FreeFormUVDeform
                 var pt = B0[i];
                 // Red falls from 255 at the first point to 0 at the last while blue rises. With 5
                 // points, i = 2 gives 255 × 2 / 4 = 127.5, which the byte cast truncates to 127.
-                byte r = (byte)(255.0 * (B0.Count - 1 - i) / (double)(B0.Count - 1));
+                byte r = (byte)(255.0 * (B0.Count - 1 - i) / (B0.Count - 1));
                 byte g = 0;
-                byte b = (byte)(255.0 * i / (double)(B0.Count - 1));
+                byte b = (byte)(255.0 * i / (B0.Count - 1));
                 var color = Color.FromRgb(r, g, b);
                 var point = new DBPoint(new Point3d(pt.X, pt.Y, 0)) { Color = color };
                 tr.CurrentSpace.AddEntity(point);
@@ -45,9 +45,9 @@ namespace MELROLOR.FreeFormUVDeform
             for (int i = 0; i < B1.Count; i++)
             {
                 var pt = B1[i];
-                byte r = (byte)(255.0 * (B1.Count - 1 - i) / (double)(B1.Count - 1));
+                byte r = (byte)(255.0 * (B1.Count - 1 - i) / (B1.Count - 1));
                 byte g = 0;
-                byte b = (byte)(255.0 * i / (double)(B1.Count - 1));
+                byte b = (byte)(255.0 * i / (B1.Count - 1));
                 var color = Color.FromRgb(r, g, b);
                 var point = new DBPoint(new Point3d(pt.X, pt.Y, 0)) { Color = color };
                 tr.CurrentSpace.AddEntity(point);
@@ -66,7 +66,7 @@ namespace MELROLOR.FreeFormUVDeform
                 var pt = L0[i];
                 // Green stays at 255 while red rises, going from green at the first point to
                 // yellow at the last.
-                byte r = (byte)(255.0 * i / (double)(L0.Count - 1));
+                byte r = (byte)(255.0 * i / (L0.Count - 1));
                 byte g = 255;
                 byte b = 0;
                 var color = Color.FromRgb(r, g, b);
@@ -87,7 +87,7 @@ namespace MELROLOR.FreeFormUVDeform
             for (int i = 0; i < R0.Count; i++)
             {
                 var pt = R0[i];
-                byte r = (byte)(255.0 * i / (double)(R0.Count - 1));
+                byte r = (byte)(255.0 * i / (R0.Count - 1));
                 byte g = 255;
                 byte b = 0;
                 var color = Color.FromRgb(r, g, b);

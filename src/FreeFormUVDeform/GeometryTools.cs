@@ -221,7 +221,7 @@ namespace MELROLOR.FreeFormUVDeform
         /// </summary>
         public static List<KeyValuePair<int, double>> GetGuideIntersections(Line guide, List<Polyline> segs)
         {
-            List<KeyValuePair<int, double>> ints = new List<KeyValuePair<int, double>>();
+            List<KeyValuePair<int, double>> hits = new List<KeyValuePair<int, double>>();
             foreach (var i in Enumerable.Range(0, segs.Count))
             {
                 var pts = GetLinePolylineIntersections(guide, segs[i]);
@@ -230,10 +230,10 @@ namespace MELROLOR.FreeFormUVDeform
                     // The stored value is a parameter on the guide, so entries can be ordered
                     // along the guide; the key is the segment index.
                     double param = CurveOperationtools.GetParameterOnCurveSafe(guide, p, 100);
-                    ints.Add(new KeyValuePair<int, double>(i, param));
+                    hits.Add(new KeyValuePair<int, double>(i, param));
                 }
             }
-            return ints;
+            return hits;
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace MELROLOR.HoleDraw
         public static void holeDraw()
         {
             // The area of a circle of the limit radius, so it can be compared against curve area.
-            double radiusLimtSize = Math.PI * Math.Pow(SettingsXmlFun.getRadiusLimtSize(), 2); //半径大于该值的孔或者边框
+            double limitArea = Math.PI * Math.Pow(SettingsXmlFun.getRadiusLimtSize(), 2); //半径大于该值的孔或者边框
             BoundingInfo box = new BoundingInfo(); //孔的包围盒
             List<Curve> curves = new List<Curve>();
             List<Curve> areaCurves = new List<Curve>();//边框
@@ -62,7 +62,7 @@ namespace MELROLOR.HoleDraw
                                 new TypedValue((int)DxfCode.Operator,"<or"),
                                 new TypedValue((int)DxfCode.Start,"circle"),
                                 new TypedValue((int)DxfCode.Start,"POLYLINE"),
-                                new TypedValue(Convert.ToInt32(DxfCode.Start),"LWPOLYLINE"),
+                                new TypedValue((int)DxfCode.Start,"LWPOLYLINE"),
                                 new TypedValue((int)DxfCode.Operator,"or>"),
                                 });
                     PromptSelectionResult r = Env.Editor.GetSelection(selOpts, selfilter);
@@ -77,7 +77,7 @@ namespace MELROLOR.HoleDraw
                                 curve.TransformBy(transform);
                                 // A selected curve larger than the threshold is taken as part of
                                 // the border; several can qualify.
-                                if (curve.Area > radiusLimtSize)
+                                if (curve.Area > limitArea)
                                 {
                                     //边框的包围区域
                                     areaCurves.Add(curve);
@@ -103,7 +103,7 @@ namespace MELROLOR.HoleDraw
                                 new TypedValue((int)DxfCode.Operator,"<or"),
                                 new TypedValue((int)DxfCode.Start,"circle"),
                                 new TypedValue((int)DxfCode.Start,"POLYLINE"),
-                                new TypedValue(Convert.ToInt32(DxfCode.Start),"LWPOLYLINE"),
+                                new TypedValue((int)DxfCode.Start,"LWPOLYLINE"),
                                 new TypedValue((int)DxfCode.Operator,"or>"),
                                 });
                             PromptSelectionResult areRes = Env.Editor.GetSelection(selareOpts, selareFilter);

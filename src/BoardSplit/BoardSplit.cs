@@ -34,10 +34,10 @@ namespace MELROLOR.BoardSplit
             Tolerance tolerance = Tolerance.Global;
             Tolerance.Global = new Tolerance(0.01, 0.01);
             // 获取所有需要切图的曲线
-            PromptSelectionOptions prompt1 = new PromptSelectionOptions();
+            PromptSelectionOptions selOpts = new PromptSelectionOptions();
             SelectionFilter filter = new SelectionFilter(new TypedValue[] { new TypedValue((int)DxfCode.Start, "*line,arc,circle") });
-            prompt1.MessageForAdding = "请选择曲线";
-            PromptSelectionResult entitySet = Env.Editor.GetSelection(prompt1, filter);
+            selOpts.MessageForAdding = "请选择曲线";
+            PromptSelectionResult entitySet = Env.Editor.GetSelection(selOpts, filter);
 
             List<PointProperty> LArc = new List<PointProperty>(); //创建点属性列表
             List<Polyline> pLineTotal = new List<Polyline>();  //创建pLine包，存储曲线
@@ -45,8 +45,8 @@ namespace MELROLOR.BoardSplit
             using (DBTrans trans = new DBTrans())
             {
                 DateTime dtStart = DateTime.Now;  //获取开始时间;
-                var secondCurves = entitySet.Value.GetEntities<Curve>(OpenMode.ForWrite).ToList();  //获取所有选中的线条
-                LArc = CurveToPoints(secondCurves); //将所有线条分段
+                var pickedCurves = entitySet.Value.GetEntities<Curve>(OpenMode.ForWrite).ToList();  //获取所有选中的线条
+                LArc = CurveToPoints(pickedCurves); //将所有线条分段
                 // Fewer than three entries means at most one curve, which cannot close an outline.
                 if (LArc.Count < 3)
                 {
@@ -63,9 +63,9 @@ namespace MELROLOR.BoardSplit
                     for (int i = pLineTotal.Count - 1; i >= 0; i--)
                     {
                         BoundingInfo bi=pLineTotal[i].GetBoundingBoxEx();
-                        double a = pLineTotal[i].Area;
+                        double area = pLineTotal[i].Area;
                         double dis = Math.Min(Math.Abs(bi.MaxX - bi.MinX), Math.Abs(bi.MaxY - bi.MinY));
-                        if (!(a < minArea || dis < minSpliteWidth))
+                        if (!(area < minArea || dis < minSpliteWidth))
                         {
                             trans.CurrentSpace.AddEntity(pLineTotal[i]);
                             added++;
@@ -77,9 +77,9 @@ namespace MELROLOR.BoardSplit
                 // The picked curves are erased only when at least one outline was added, so a pick
                 // that yields none keeps the user's geometry.
                 if (added > 0)
-                for (int i = 0; i < secondCurves.Count; i++)
+                for (int i = 0; i < pickedCurves.Count; i++)
                 {
-                    secondCurves[i].Erase();
+                    pickedCurves[i].Erase();
                 }
 
        
@@ -101,19 +101,18 @@ namespace MELROLOR.BoardSplit
         {
        
             List<PointProperty> lAllArc = new List<PointProperty>();
-            List<Curve> lCopiedArc = new List<Curve>();   //拆开Polyline后的曲线
+            List<Curve> lExplodedCurve = new List<Curve>();   //拆开Polyline后的曲线
             List<Curve> lsplitCurve = new List<Curve>();  //切分线条后的曲线
 
             foreach (Curve curve in originalCurves)  //把原始的曲线，如果是poyline，就拆分成线段
             {
-                lCopiedArc.AddRange(curve.polyLineExplode());
+                lExplodedCurve.AddRange(curve.polyLineExplode());
             }
-            foreach (Curve curve in lCopiedArc)
+            foreach (Curve curve in lExplodedCurve)
             {
-                List<Curve> splitCurve = curve.CurvesplitOperation(lCopiedArc);
+                List<Curve> splitCurve = curve.CurvesplitOperation(lExplodedCurve);
                 lsplitCurve.AddRange(splitCurve);
             }
-            List<ObjectId> lobjectId = new List<ObjectId>();
 
             using (DBTrans tr = new DBTrans())
             {
@@ -180,8 +179,8 @@ namespace MELROLOR.BoardSplit
                 // curve.
                 for (int i = -1; i < 2; i += 2)
                 {
-                    int tempNext = pointPro[j].curverNumber;
-                    int tempIndex = j;
+                    int nextCurveNumber = pointPro[j].curverNumber;
+                    int endIndex = j;
 
                     Polyline lpl = new Polyline();   //创建临时线条，两两拆分后合并线条
 
@@ -189,50 +188,50 @@ namespace MELROLOR.BoardSplit
                     List<int> lindex = new List<int>();    //记录不同曲线的编号
 
                     // The walk starts at the end entry (j + 1), so the first vertex is the curve's
-                    // end and the search turns from its start (tempIndex = j).
+                    // end and the search turns from its start (endIndex = j).
                     lPointPro.Add(pointPro[j + 1]);     //先填的终点
                     lindex.Add(pointPro[j].curverNumber);
 
-                    while (tempNext != -1)
+                    while (nextCurveNumber != -1)
                     {
-                        int[] nextCurveInfo = NextCurve(tempIndex, pointPro, i);
-                        tempNext = nextCurveInfo[0];
+                        int[] nextCurveInfo = NextCurve(endIndex, pointPro, i);
+                        nextCurveNumber = nextCurveInfo[0];
                         // Revisiting a curve already in lindex stops the walk, so a path that
                         // loops without returning to the first point is dropped.
-                        if (tempNext != -1 && !lindex.Contains(tempNext))
+                        if (nextCurveNumber != -1 && !lindex.Contains(nextCurveNumber))
                         {
                             lPointPro.Add(pointPro[nextCurveInfo[1]]);    //线条储存
-                            lindex.Add(tempNext);   //线条index储存
+                            lindex.Add(nextCurveNumber);   //线条index储存
                             if (pointPro[nextCurveInfo[1]].plusMinus == 1)
                             {
                                 // Arriving at a start entry means the curve is traversed forward,
                                 // so the next junction is its end entry at +1. Arriving at an end
                                 // entry means going backward, to −1.
-                                tempIndex = nextCurveInfo[1] + 1;      //循环前的tempIndex设置
+                                endIndex = nextCurveInfo[1] + 1;      //循环前的endIndex设置
                             }
                             else
                             {
-                                tempIndex = nextCurveInfo[1] - 1;
+                                endIndex = nextCurveInfo[1] - 1;
                             }
                             // Exact point equality closes the outline only when the far end
                             // coincides with the first vertex.
-                            if (pointPro[tempIndex].point == lPointPro[0].point)
+                            if (pointPro[endIndex].point == lPointPro[0].point)
                             {
-                                tempNext = -1;
+                                nextCurveNumber = -1;
                                 // The closing vertex has bulge 0 because it duplicates the first
                                 // point, and the Polyline is also marked Closed.
                                 lPointPro.Add(new PointProperty()
                                 {
-                                    curverNumber = pointPro[tempIndex].curverNumber,
-                                    point = pointPro[tempIndex].point,
-                                    angle = pointPro[tempIndex].angle,
+                                    curverNumber = pointPro[endIndex].curverNumber,
+                                    point = pointPro[endIndex].point,
+                                    angle = pointPro[endIndex].angle,
                                     dBulge = 0
                                 });    //部分闭合曲线的收尾点           
                             }
                         }
                         else
                         {
-                            tempNext = -1;
+                            nextCurveNumber = -1;
 
                         }
                     }
@@ -284,9 +283,9 @@ namespace MELROLOR.BoardSplit
         /// </summary>
         /// <param name="i">原始线条编号</param>
         /// <param name="pointPro">曲线线唔包</param>
-        /// <param name="on">顺折方向</param>
+        /// <param name="direction">顺折方向</param>
         /// <returns></returns>
-        public static int[] NextCurve(int i, List<PointProperty> pointPro, int on)
+        public static int[] NextCurve(int i, List<PointProperty> pointPro, int direction)
         {
             int[] res = new int[2];
             // −1 in res[0] means no other end meets at this point, which stops the walk in
@@ -302,16 +301,16 @@ namespace MELROLOR.BoardSplit
                 if (pointPro[i].point.GetDistanceBetweenTwoPoint(pointPro[j].point) < 0.1 
                     && i != j)
                 {
-                    // Angles are in degrees; multiplying by on (−1 or 1) flips the sweep
+                    // Angles are in degrees; multiplying by direction (−1 or 1) flips the sweep
                     // direction, and adding 360 keeps the difference in [0, 360), so the smallest
                     // value is the tightest turn in that direction.
-                    if (on * pointPro[i].angle - on * pointPro[j].angle >= 0)  //取得两线之间的角度差
+                    if (direction * pointPro[i].angle - direction * pointPro[j].angle >= 0)  //取得两线之间的角度差
                     {
-                        angleSub = on * pointPro[i].angle - on * pointPro[j].angle;
+                        angleSub = direction * pointPro[i].angle - direction * pointPro[j].angle;
                     }
                     else
                     {
-                        angleSub = on * pointPro[i].angle - on * pointPro[j].angle + 360;
+                        angleSub = direction * pointPro[i].angle - direction * pointPro[j].angle + 360;
                     }
 
                     if (angleSub < angleMin)  //将锐角最小的线条编号储存，并返回

@@ -52,8 +52,8 @@ namespace MELROLOR.HoleRadius
                 new TypedValue((int)DxfCode.Operator, "<or"),
                 new TypedValue((int)DxfCode.Start, "circle"),
                 new TypedValue((int)DxfCode.Start, "POLYLINE"),
-                new TypedValue(Convert.ToInt32(DxfCode.Start), "LWPOLYLINE"),
-                new TypedValue(Convert.ToInt32(DxfCode.Start), "ELLIPSE"),
+                new TypedValue((int)DxfCode.Start, "LWPOLYLINE"),
+                new TypedValue((int)DxfCode.Start, "ELLIPSE"),
                 new TypedValue((int)DxfCode.Operator, "or>")
             };
 
@@ -102,37 +102,35 @@ namespace MELROLOR.HoleRadius
                             bulgeNum--;
                     }
                     BoundingInfo bi = curveLin.GetBoundingBoxEx();
-                    // Despite the names, childLengthZ is the X extent and childWidthX is the Y
-                    // extent.
-                    var childLengthZ = bi.MaxX - bi.MinX;
-                    var childWidthX = bi.MaxY - bi.MinY;
+                    var width = bi.MaxX - bi.MinX;
+                    var height = bi.MaxY - bi.MinY;
                     Point3d originalCenterPt = new Point3d
                     (
-                        bi.MinX + childLengthZ / 2,
-                        bi.MinY + childWidthX / 2,
+                        bi.MinX + width / 2,
+                        bi.MinY + height / 2,
                         0
                     );
                     PointParameter newParam;
                     // The key uses only the X extent, rounded to 4 places, so two shapes of equal
                     // width but different height fall into the same bucket.
-                    double holeRadius = Math.Round(childLengthZ, 4);
+                    double roundedWidth = Math.Round(width, 4);
                     PointParameter pointParam = new PointParameter()
                     {
                         cuId = curveLin.ObjectId,
                         originalCenterPt = originalCenterPt,
                         holeExist = true,
                         holeEdit = false,
-                        radius = new[] { childLengthZ, childWidthX },
-                        bugetCount = bulgeNum,
+                        radius = new[] { width, height },
+                        vertexCount = bulgeNum,
 
                     };
 
-                    string key = holeRadius + "_" + pointParam.bugetCount;
+                    string key = roundedWidth + "_" + pointParam.vertexCount;
 
                     if (pointDic.ContainsKey(key))
                     {
                         newParam = pointDic[key][0];
-                        if (newParam.bugetCount == pointParam.bugetCount)
+                        if (newParam.vertexCount == pointParam.vertexCount)
                         {
                             pointDic[key].Add(pointParam);
                             continue;
@@ -142,11 +140,11 @@ namespace MELROLOR.HoleRadius
                 }
                 // The dictionary is sorted by vertex count first and then by width; both parts are
                 // read back from the key text.
-                var newDic = pointDic.OrderBy(o => double.Parse(o.Key.Split('_')[1]))
+                var sortedDic = pointDic.OrderBy(o => double.Parse(o.Key.Split('_')[1]))
                     .ThenBy(o => double.Parse(o.Key.Split('_')[0]))
                     .ToDictionary(o=>o.Key,t=>t.Value);
 
-                Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(new HoleRadiusShow(newDic));
+                Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(new HoleRadiusShow(sortedDic));
 
             }
         }

@@ -34,7 +34,7 @@ namespace MELROLOR.HoleRadius
         /// The polyline vertex count, with a repeated closing point removed; it is 0 for circles
         /// and ellipses.
         /// </summary>
-        public int bugetCount
+        public int vertexCount
         { get; set; }
     }
 }

@@ -28,14 +28,14 @@ namespace MELROLOR.HoleShape
                 new TypedValue((int)DxfCode.Operator, "<or"),
                 new TypedValue((int)DxfCode.Start, "Ellipse"),
                 new TypedValue((int)DxfCode.Start, "POLYLINE"),
-                new TypedValue(Convert.ToInt32(DxfCode.Start), "LWPOLYLINE"),
-                new TypedValue(Convert.ToInt32(DxfCode.Start), "Spline"),
+                new TypedValue((int)DxfCode.Start, "LWPOLYLINE"),
+                new TypedValue((int)DxfCode.Start, "Spline"),
                 new TypedValue((int)DxfCode.Operator, "or>"),
             });
             //选取孔洞
-            PromptSelectionOptions promptOpSetVertices = new PromptSelectionOptions();
-            promptOpSetVertices.MessageForAdding = "请选择要转换的孔<回车结束>";
-            PromptSelectionResult ptRSelection = Env.Editor.GetSelection(promptOpSetVertices, selectionFilter);
+            PromptSelectionOptions selectOpts = new PromptSelectionOptions();
+            selectOpts.MessageForAdding = "请选择要转换的孔<回车结束>";
+            PromptSelectionResult ptRSelection = Env.Editor.GetSelection(selectOpts, selectionFilter);
             if (ptRSelection.Status != PromptStatus.OK)
                 return;
             string layer = "dorneria-holes";
@@ -63,27 +63,27 @@ namespace MELROLOR.HoleShape
                 {
                     isErase = true;
                 }
-                PromptKeywordOptions pKeyOpts1 = new PromptKeywordOptions("\n选择孔形状");
-                pKeyOpts1.Keywords.Add("s", "s", "三角形(S)", true, true);
-                pKeyOpts1.Keywords.Add("z", "z", "正方形(Z)", true, true);
-                pKeyOpts1.Keywords.Add("l", "l", "六边形(L)", true, true);
-                pKeyOpts1.Keywords.Add("y", "y", "圆(Y)", true, true);
-                pKeyOpts1.Keywords.Add("t", "t", "椭圆(T)", true, true);
-                pKeyOpts1.Keywords.Default = "y";
-                pKeyOpts1.AllowNone = true;
-                PromptResult pKeyRes1 = Env.Editor.GetKeywords(pKeyOpts1);
+                PromptKeywordOptions shapeOpts = new PromptKeywordOptions("\n选择孔形状");
+                shapeOpts.Keywords.Add("s", "s", "三角形(S)", true, true);
+                shapeOpts.Keywords.Add("z", "z", "正方形(Z)", true, true);
+                shapeOpts.Keywords.Add("l", "l", "六边形(L)", true, true);
+                shapeOpts.Keywords.Add("y", "y", "圆(Y)", true, true);
+                shapeOpts.Keywords.Add("t", "t", "椭圆(T)", true, true);
+                shapeOpts.Keywords.Default = "y";
+                shapeOpts.AllowNone = true;
+                PromptResult shapeRes = Env.Editor.GetKeywords(shapeOpts);
                 // Every shape builder shares this signature, so the shape is chosen once and then
                 // applied to every hole.
                 CreateEntityDelegate createEntityDelegate;
-                if (pKeyRes1.Status == PromptStatus.OK)
+                if (shapeRes.Status == PromptStatus.OK)
                 {
-                    if (pKeyRes1.StringResult == "s")
+                    if (shapeRes.StringResult == "s")
                         createEntityDelegate = CreatTriangle;
-                    else if (pKeyRes1.StringResult == "z")
+                    else if (shapeRes.StringResult == "z")
                         createEntityDelegate = CreatSquare;
-                    else if (pKeyRes1.StringResult == "l")
+                    else if (shapeRes.StringResult == "l")
                         createEntityDelegate = CreatPolygen;
-                    else if (pKeyRes1.StringResult == "t")
+                    else if (shapeRes.StringResult == "t")
                         createEntityDelegate = CreatEllipse;
                     else
                         createEntityDelegate = CreatCircle;
@@ -99,8 +99,8 @@ namespace MELROLOR.HoleShape
                         // height is used only to find the centre. A tall, narrow hole therefore
                         // gets a shape sized by its width.
                         double radius = (uperRight.X - lowerLeft.X) / 2.0;
-                        double height = (uperRight.Y - lowerLeft.Y) / 2.0;
-                        Point3d centerPoint = new Point3d(lowerLeft.X + radius, lowerLeft.Y + height, 0.0);
+                        double halfHeight = (uperRight.Y - lowerLeft.Y) / 2.0;
+                        Point3d centerPoint = new Point3d(lowerLeft.X + radius, lowerLeft.Y + halfHeight, 0.0);
                         Entity entity = createEntityDelegate(centerPoint, Math.Abs(radius));
                         entity.Layer = layer;
                         docDBT.CurrentSpace.AddEntity(entity);
@@ -160,14 +160,14 @@ namespace MELROLOR.HoleShape
         {
             Polyline polyline = new Polyline();
             polyline.SetDatabaseDefaults();
-            double ste = 0;
+            double angle = 0;
             // Six vertices at 60° steps from angle 0 on a circle of the given radius; this gives
             // flat top and bottom edges and a width of 2 × radius across the corner points.
             for (int i = 0; i < 6; i++)
             {
-                Point2d point = new Point2d(centerPoint.X + radius * Math.Cos(ste), centerPoint.Y + radius * Math.Sin(ste));
+                Point2d point = new Point2d(centerPoint.X + radius * Math.Cos(angle), centerPoint.Y + radius * Math.Sin(angle));
                 polyline.AddVertexAt(i, point, 0, 0, 0);
-                ste = ste + Math.PI / 3;
+                angle = angle + Math.PI / 3;
             }
             polyline.Closed = true;
             return polyline;
@@ -189,12 +189,12 @@ namespace MELROLOR.HoleShape
         {
             Polyline polyline = new Polyline();
             polyline.SetDatabaseDefaults();
-            double ste = 0;
+            double angle = 0;
             for (int i = 0; i < 6; i++)
             {
-                Point2d point = new Point2d(centerPoint.X + radius * Math.Cos(ste), centerPoint.Y + radius * Math.Sin(ste));
+                Point2d point = new Point2d(centerPoint.X + radius * Math.Cos(angle), centerPoint.Y + radius * Math.Sin(angle));
                 polyline.AddVertexAt(i, point, 0, 0, 0);
-                ste = ste + Math.PI / 3;
+                angle = angle + Math.PI / 3;
             }
             polyline.Closed = true;
             return polyline;

@@ -284,7 +284,7 @@ namespace MELROLOR.Tests
             var outline = Pl($"0,0 45,0 45,{depth} 55,{depth} 55,0 100,0 100,40 0,40");
             var g = new CurveClosedGroup(new List<Curve> { outline }, Enumerable.Repeat(Cv("C 50 20 2"), holes).ToList(), 0, 0, 100, 40);
             Assert.Equal(rect, g._isRectangle);
-            Assert.Equal(inside, g.hasiInternal);
+            Assert.Equal(inside, g.hasInternal);
             Assert.Throws<NullReferenceException>(() => new CurveClosedGroup(new List<Curve> { outline }, null, 0, 0, 100, 40));
         }
 

@@ -26,7 +26,7 @@ namespace MELROLOR.HoleTiled
         public double _maxX { get; set; }
         public double _maxY { get; set; }
         public bool _isRectangle { get; set; }
-        public bool hasiInternal { get; set; }
+        public bool hasInternal { get; set; }
 
         public CurveClosedGroup(List<Curve> outPl,List<Curve> inPl, double minX, double minY, double maxX, double maxY)
         {
@@ -38,20 +38,20 @@ namespace MELROLOR.HoleTiled
             this._maxY = maxY;
             double w = Math.Abs(maxX - minX);
             double h = Math.Abs(maxY - minY);
-            double metangleArea = w * h;
+            double rectangleArea = w * h;
 
             double curveArea = outPl[0].Area;
             // Tolerance scales with the longer side; a 100 by 40 box allows 150 of missing area.
             double areaErr = Math.Max(w * 3d / 2, h * 3d / 2);
             // A box larger than the outline by more than the tolerance means the shape is not
             // nearly rectangular.
-            if(metangleArea - curveArea > areaErr)_isRectangle = false;
+            if(rectangleArea - curveArea > areaErr)_isRectangle = false;
             else _isRectangle = true;
 
             // Null inPl throws here.
             if (inPl.Count > 0)
-                hasiInternal = true;
-            else hasiInternal = false;
+                hasInternal = true;
+            else hasInternal = false;
         }
     }
 }

@@ -61,8 +61,8 @@ namespace MELROLOR.HoleLofting
             double radius = rad.Value;
             // 指定间距
             // Zero and negative spacings are refused at the prompt, so the loops below always end.
-            PromptDoubleResult pr = Env.Editor.GetDouble(new PromptDoubleOptions("请输入孔间距") { AllowZero = false, AllowNegative = false });
-            if (pr.Status != PromptStatus.OK)
+            PromptDoubleResult spacingRes = Env.Editor.GetDouble(new PromptDoubleOptions("请输入孔间距") { AllowZero = false, AllowNegative = false });
+            if (spacingRes.Status != PromptStatus.OK)
                 return;
             // 指定排布方式  固定孔距还是平均分布
             PromptKeywordOptions pKeyOpts = new PromptKeywordOptions("\n选择排布形式");
@@ -83,7 +83,7 @@ namespace MELROLOR.HoleLofting
                 {
                     // The spacing is re-read for every curve because the even-spread mode
                     // overwrites it per curve.
-                    double dist2 = pr.Value;
+                    double spacing = spacingRes.Value;
                     Curve cur = tr.GetObject<Curve>(ssPrompt.Value[i].ObjectId, OpenMode.ForRead);
                     double distance = 0;
                     // The loop below places holes up to this distance along the curve.
@@ -94,17 +94,17 @@ namespace MELROLOR.HoleLofting
                     {
                         // Number of whole gaps that fit on the curve, truncated toward zero.
                         // Example: length 100, spacing 30 gives n = 3.
-                        int n = (int)(cur.GetLength() / dist2);
+                        int n = (int)(cur.GetLength() / spacing);
                         // Spreads the length evenly over n gaps, so length 100 with n = 3 gives a
                         // spacing of about 33.33. If the curve is shorter than the spacing, n is 0
                         // and the spacing becomes infinite, so only the start hole is placed.
-                        dist2 = cur.GetLength() / n;
+                        spacing = cur.GetLength() / n;
                         // Adds a hole at the end point, because accumulated floating-point steps
                         // can overshoot the length and the loop below may then skip the last
                         // position; the loop stops half a gap short of the end (but always places
                         // the start hole), so it adds no second hole there either. A curve that
                         // ends where it starts, such as a circle, has its end hole at the start.
-                        lastDist = Math.Max(0, lastDist - dist2 / 2);
+                        lastDist = Math.Max(0, lastDist - spacing / 2);
                         if (!cur.EndPoint.IsEqualTo(cur.StartPoint))
                             tr.CurrentSpace.AddEntity(new Circle(cur.EndPoint, Vector3d.ZAxis, radius));
                     }
@@ -118,7 +118,7 @@ namespace MELROLOR.HoleLofting
                         Circle circle = new Circle(ptx, Vector3d.ZAxis, radius);                        
                         // 第二步 插入实体
                         tr.CurrentSpace.AddEntity(circle);
-                        distance += dist2;
+                        distance += spacing;
                     }
                 }                
             }

@@ -22,10 +22,9 @@ namespace MELROLOR.ImageScalc
             var pconts = new List<PointParameter>();
             var list_pconts = new List<List<PointParameter>>();
             var sameY = new List<PointParameter>();
-            var allsameX = new List<PointParameter>();
             var peo = new Autodesk.AutoCAD.EditorInput.PromptSelectionOptions();
             peo.MessageForAdding = "请选择孔(注意：需要先对齐孔径)\n";
-            var filter = new Autodesk.AutoCAD.EditorInput.SelectionFilter(new TypedValue[] { new TypedValue((int)DxfCode.Operator, "<or"), new TypedValue((int)DxfCode.Start, "circle"), new TypedValue((int)DxfCode.Start, "POLYLINE"), new TypedValue(Convert.ToInt32(DxfCode.Start), "LWPOLYLINE"), new TypedValue((int)DxfCode.Operator, "or>") });
+            var filter = new Autodesk.AutoCAD.EditorInput.SelectionFilter(new TypedValue[] { new TypedValue((int)DxfCode.Operator, "<or"), new TypedValue((int)DxfCode.Start, "circle"), new TypedValue((int)DxfCode.Start, "POLYLINE"), new TypedValue((int)DxfCode.Start, "LWPOLYLINE"), new TypedValue((int)DxfCode.Operator, "or>") });
             double minPrad = 1e5;
             double maxPrad = 0;
             var r = Env.Editor.GetSelection(peo, filter);
@@ -34,18 +33,18 @@ namespace MELROLOR.ImageScalc
             {
                 for (var i = 0; i < r.Value.Count; i++)
                 {
-                    var pt = tr.GetObject<Curve>(r.Value[i].ObjectId);
-                    var box = pt.GetBoundingBoxEx();
+                    var hole = tr.GetObject<Curve>(r.Value[i].ObjectId);
+                    var box = hole.GetBoundingBoxEx();
                     double width = box.MaxX - box.MinX;
                     double height = box.MaxY - box.MinY;
                     // Taking the centre from the bounding box treats circles and polylines alike;
                     // radius holds the full width and height, not a half-size.
-                    var cp_pt = new Point3d(box.MinX + width / 2, box.MinY + height / 2, 0);
+                    var center = new Point3d(box.MinX + width / 2, box.MinY + height / 2, 0);
                     pconts.Add(new PointParameter()
                     {
-                        cuId = pt.ObjectId,
-                        centerPt = cp_pt,
-                        originalCenterPt = new Point3d(cp_pt.X, cp_pt.Y, 0),
+                        cuId = hole.ObjectId,
+                        centerPt = center,
+                        originalCenterPt = new Point3d(center.X, center.Y, 0),
                         holeExist = true,
                         radius = new double[] { width, height },
                     });
@@ -56,18 +55,18 @@ namespace MELROLOR.ImageScalc
                 }
 
                 sameY = pconts.OrderByDescending(o => o.centerPt.Y).ToList();
-                using var translate_cop = tr.GetObject<Entity>(sameY[0].cuId, OpenMode.ForWrite).Clone() as Entity;
-                var translate_cp = sameY[0].centerPt;
+                using var template = tr.GetObject<Entity>(sameY[0].cuId, OpenMode.ForWrite).Clone() as Entity;
+                var basePt = sameY[0].centerPt;
                 // Scaling by the inverse of the top hole's width gives the template unit width, so
                 // a later Scale by an interpolated width yields a hole of exactly that width.
-                translate_cop.Scale(translate_cp, 1 / sameY[0].radius[0]);
+                template.Scale(basePt, 1 / sameY[0].radius[0]);
                 list_pconts = HoleAlign.HoleAlign.DividePoints(sameY, error);
                 list_pconts = HoleAlign.HoleAlign.pListYAlign(list_pconts);
                 list_pconts = HoleAlign.HoleAlign.pListRowOrder(list_pconts, error);
                 // The template is moved onto the first grid cell so that the scale base and the
                 // move base in the drawing loop are the same point.
-                translate_cop.Move(translate_cp, list_pconts[0][0].centerPt);
-                translate_cp = list_pconts[0][0].centerPt;
+                template.Move(basePt, list_pconts[0][0].centerPt);
+                basePt = list_pconts[0][0].centerPt;
                 // Spacing comes from the first two holes of the first row and the first holes of
                 // the first two rows, so the grid needs at least two rows and two columns.
                 var dx_hole = BaseTool.GetDistanceBetweenTwoPoint(list_pconts[0][0].centerPt, list_pconts[0][1].centerPt);
@@ -94,22 +93,22 @@ namespace MELROLOR.ImageScalc
                 }
                 // Rows run top to bottom, so a downward drag gives a negative dy and adds rows; a
                 // rightward drag gives a positive dx and adds columns.
-                var list_pconts2 = StretchPoints(list_pconts, (int)(list_pconts[0].Count + dx), (int)(list_pconts.Count - dy));
-                for (int i = 0; i < list_pconts2.Count; i++)
+                var newWidths = StretchPoints(list_pconts, (int)(list_pconts[0].Count + dx), (int)(list_pconts.Count - dy));
+                for (int i = 0; i < newWidths.Count; i++)
                 {
-                    for (int j = 0; j < list_pconts2[i].Count; j++)
+                    for (int j = 0; j < newWidths[i].Count; j++)
                     {
                         // Interpolated widths below 0.1 are treated as empty cells and get no
                         // hole.
-                        if (list_pconts2[i][j] < 0.1)
+                        if (newWidths[i][j] < 0.1)
                             continue;
 
-                        var pt = translate_cop.Clone() as Entity;
-                        pt.Scale(translate_cp, list_pconts2[i][j]);
+                        var copy = template.Clone() as Entity;
+                        copy.Scale(basePt, newWidths[i][j]);
                         // Copies are laid out rightward by the column spacing and downward by the
                         // row spacing from the first cell.
-                        pt.Move(translate_cp, new Point3d(translate_cp.X + dx_hole * j, translate_cp.Y - dy_hole * i, 0));
-                        tr.CurrentSpace.AddEntity(pt);
+                        copy.Move(basePt, new Point3d(basePt.X + dx_hole * j, basePt.Y - dy_hole * i, 0));
+                        tr.CurrentSpace.AddEntity(copy);
                     }
                 }
                 for (int i = 0; i < list_pconts.Count; i++)
@@ -135,7 +134,7 @@ namespace MELROLOR.ImageScalc
             double scaleHeight = (double)(pointParameters.Count) / newHeight;
             for (int py = 0; py < newHeight; py++)
             {
-                List<double> padds = new List<double>();
+                List<double> row = new List<double>();
                 for (int px = 0; px < newWidth; px++)
                 {
                     double x = px * scaleWidth;
@@ -159,10 +158,10 @@ namespace MELROLOR.ImageScalc
 
                     double dx = x - x0;
                     double dy = y - y0;
-                    double newColor = BilinearInterpolate(v1, v2, v3, v4, dx, dy);
-                    padds.Add(newColor);
+                    double width = BilinearInterpolate(v1, v2, v3, v4, dx, dy);
+                    row.Add(width);
                 }
-                newPointParameters.Add(padds);
+                newPointParameters.Add(row);
             }
             return newPointParameters;
 

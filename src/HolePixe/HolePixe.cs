@@ -13,7 +13,6 @@ using MELROLOR.HoleAlign;
 using System.Data;
 using System.Windows.Forms;
 using System.Drawing;
-using BItmap = System.Drawing.Bitmap;
 [assembly: Autodesk.AutoCAD.Runtime.CommandClass(typeof(MELROLOR.HolePixe.HolePixe))]
 
 namespace MELROLOR.HolePixe
@@ -23,8 +22,8 @@ namespace MELROLOR.HolePixe
         [CommandMethod("HDHolePixe")]
         public static void holeToPixe()
         {
-            var databtol = 0.1;
-            var vListPoint = new List<PointParameter>();
+            var tolerance = 0.1;
+            var holes = new List<PointParameter>();
             var resultList = new List<List<PointParameter>>();
 
             var ed = Application.DocumentManager.MdiActiveDocument.Editor;
@@ -37,7 +36,7 @@ namespace MELROLOR.HolePixe
                       new TypedValue((int) DxfCode.Operator, "<or"),
                       new TypedValue((int) DxfCode.Start, "circle"),
                       new TypedValue((int) DxfCode.Start, "POLYLINE"),
-                      new TypedValue(Convert.ToInt32((int) DxfCode.Start), "LWPOLYLINE"),
+                      new TypedValue((int) DxfCode.Start, "LWPOLYLINE"),
                       new TypedValue((int) DxfCode.Operator, "or>")
                   }
                  );
@@ -58,7 +57,7 @@ namespace MELROLOR.HolePixe
                     var sourceWidth = bounding.MaxX - bounding.MinX;
                     var sourceHeight = bounding.MaxY - bounding.MinY;
                     var centerPt = new Point3d(bounding.MinX + sourceWidth / 2, bounding.MinY + sourceHeight / 2, 0);
-                    vListPoint.Add(new PointParameter() 
+                    holes.Add(new PointParameter() 
                     { 
                         cuId = curve.ObjectId, 
                         centerPt = centerPt, 
@@ -71,9 +70,9 @@ namespace MELROLOR.HolePixe
                     if (sourceWidth > maxCirR)
                         maxCirR = sourceWidth;
                 }
-                // Holes are sorted top to bottom before being split into rows with tolerance
-                // databtol.
-                resultList = HoleAlign.HoleAlign.DividePoints(vListPoint.OrderByDescending(o => o.centerPt.Y).ToList(), databtol);
+                // Holes are sorted top to bottom before being split into rows within the
+                // tolerance.
+                resultList = HoleAlign.HoleAlign.DividePoints(holes.OrderByDescending(o => o.centerPt.Y).ToList(), tolerance);
                 resultList = HoleAlign.HoleAlign.pListYAlign(resultList);
                 // When rows differ in length, the darkest-to-lightest range is lifted by 10, so
                 // the narrowest real hole stays just off pure white and can be told apart from
@@ -85,13 +84,13 @@ namespace MELROLOR.HolePixe
                         bottom = 10;
                         break;
                     }
-                resultList = HoleAlign.HoleAlign.pListRowOrder(resultList, databtol, 0);
+                resultList = HoleAlign.HoleAlign.pListRowOrder(resultList, tolerance, 0);
 
                 ed.WriteMessage("横向{0}个孔，竖向{1}个孔,最小半径{2},最大半径{3}", 
                     resultList[0].Count, resultList.Count, minCirR, maxCirR);
                 // The bitmap takes its width from the first row only, so SetPixel on a longer
                 // later row would go out of range.
-                using BItmap userMsgPic = new BItmap(resultList[0].Count, resultList.Count);
+                using Bitmap picture = new Bitmap(resultList[0].Count, resultList.Count);
                 // With all widths within 0.01 the scaling would divide by near zero, so the
                 // picture becomes two-tone: zero width is white, anything else is black.
                 if (maxCirR - minCirR < 0.01)
@@ -100,11 +99,11 @@ namespace MELROLOR.HolePixe
                     {
                         for (int j = 0; j < resultList[i].Count; j++)
                         {
-                            var _temp = resultList[i][j];
-                            if (_temp.radius[0] == 0)
-                                userMsgPic.SetPixel(j, i, Color.FromArgb(255, 255, 255));
+                            var hole = resultList[i][j];
+                            if (hole.radius[0] == 0)
+                                picture.SetPixel(j, i, Color.FromArgb(255, 255, 255));
                             else
-                                userMsgPic.SetPixel(j, i, Color.FromArgb(0, 0, 0));
+                                picture.SetPixel(j, i, Color.FromArgb(0, 0, 0));
                         }
                     }
                 }
@@ -114,25 +113,25 @@ namespace MELROLOR.HolePixe
                     {
                         for (int j = 0; j < resultList[i].Count; j++)
                         {
-                            var _temp = resultList[i][j];
+                            var hole = resultList[i][j];
                             // Width is scaled into 0..(255-bottom), then shifted up by bottom and
                             // inverted, so the widest hole is black (0) and the narrowest is
                             // 255-bottom. Example: min 2, max 6, bottom 10, width 4 gives 122,
                             // then 132, then pixel 123.
-                            int pixeValue = (int)((_temp.radius[0] - minCirR) * (255 - bottom) / (maxCirR - minCirR));
+                            int pixeValue = (int)((hole.radius[0] - minCirR) * (255 - bottom) / (maxCirR - minCirR));
                             pixeValue = pixeValue + bottom;
                             pixeValue = 255 - pixeValue;
                             // After inversion the value can exceed 255 only when a width lies
                             // below minCirR, such as a zero-width entry from row alignment; those
                             // are painted white like empty slots.
                             if (pixeValue > 255)
-                                userMsgPic.SetPixel(j, i, Color.FromArgb(255, 255, 255));
+                                picture.SetPixel(j, i, Color.FromArgb(255, 255, 255));
                             else
-                                userMsgPic.SetPixel(j, i, Color.FromArgb(pixeValue, pixeValue, pixeValue));
+                                picture.SetPixel(j, i, Color.FromArgb(pixeValue, pixeValue, pixeValue));
                         }
                     }
                 }
-                using HolePixeShow pixeShow = new HolePixeShow(userMsgPic);
+                using HolePixeShow pixeShow = new HolePixeShow(picture);
                 Application.ShowModalDialog(pixeShow);
             }
         }

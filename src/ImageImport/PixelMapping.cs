@@ -63,12 +63,12 @@ namespace MELROLOR.ImageImport
                 PromptEntityResult per = Env.Editor.GetEntity(peo);
                 if (per.Status != PromptStatus.OK) { return; }
                 ObjectId imageId = per.ObjectId;
-                RasterImage tmpRaster= tr.GetObject<RasterImage>(imageId, OpenMode.ForWrite,false);
-                using Bitmap bImage = new Bitmap(tmpRaster.Path);
+                RasterImage raster= tr.GetObject<RasterImage>(imageId, OpenMode.ForWrite,false);
+                using Bitmap bImage = new Bitmap(raster.Path);
                 // Inverting the picture's pixel-to-model transform maps a model point back into
                 // pixel space, so a hole's centre can be looked up in the bitmap.
-                Matrix3d mat =  tmpRaster.PixelToModelTransform.Inverse();
-                long eaTime = (long)(DateTime.UtcNow -
+                Matrix3d mat =  raster.PixelToModelTransform.Inverse();
+                long unixTime = (long)(DateTime.UtcNow -
                                                     new DateTime(1970, 1, 1)).TotalSeconds;
                 for (int i = 0; i < holes.Count; i++)
                 {
@@ -84,17 +84,17 @@ namespace MELROLOR.ImageImport
                     // 孔心不在图片上的孔不映射
                     if (xpix < 0 || ypix < 0 || xpix >= bImage.Width || ypix >= bImage.Height)
                         continue;
-                    IColor ic = bImage.GetPixel(xpix,ypix);
-                    Color h_color=Color.FromRgb(ic.R,ic.G,ic.B);
-                    holes[i].Color=h_color;
+                    IColor pixel = bImage.GetPixel(xpix,ypix);
+                    Color holeColor=Color.FromRgb(pixel.R,pixel.G,pixel.B);
+                    holes[i].Color=holeColor;
                     using (ResultBuffer rb=new ResultBuffer())
                     {
                         rb.Add(new TypedValue(1001,_appName));
-                        rb.Add(new TypedValue(1000,eaTime.ToString()));
+                        rb.Add(new TypedValue(1000,unixTime.ToString()));
 
                         // Integer grey level using weights 30/59/11 per hundred, e.g. RGB
                         // 200,100,50 gives (6000+5900+550)/100 = 124.
-                        rb.Add(new TypedValue(1070, (h_color.Red *30+h_color.Green *59+h_color.Blue*11)/100));
+                        rb.Add(new TypedValue(1070, (holeColor.Red *30+holeColor.Green *59+holeColor.Blue*11)/100));
                         // Setting XData replaces any data this app already stored on the entity,
                         // so running the command again overwrites the earlier tag.
                         holes[i].XData = rb;
@@ -102,7 +102,7 @@ namespace MELROLOR.ImageImport
                 }
                 // The picture is erased only after every hole has been coloured; if any step
                 // throws first, the picture stays in the drawing.
-                tmpRaster.Erase();
+                raster.Erase();
 
 
 

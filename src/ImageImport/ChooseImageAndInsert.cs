@@ -50,12 +50,12 @@ namespace MELROLOR.ImageImport
                 // rolls back the image definition added so far.
                 using (Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
                 {
-                    DBDictionary imgDict = acTrans.GetObject(acCurDb.NamedObjectsDictionaryId, OpenMode.ForRead) as DBDictionary;
+                    DBDictionary namedObjDict = acTrans.GetObject(acCurDb.NamedObjectsDictionaryId, OpenMode.ForRead) as DBDictionary;
                     // The image dictionary is created on first use. The named objects dictionary
                     // must be open for write before that.
-                    if (!imgDict.Contains("ACAD_IMAGE_DICT"))
+                    if (!namedObjDict.Contains("ACAD_IMAGE_DICT"))
                     {
-                        imgDict.UpgradeOpen();
+                        namedObjDict.UpgradeOpen();
                         RasterImageDef.CreateImageDictionary(acCurDb);
                     }
                     

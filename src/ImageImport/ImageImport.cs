@@ -58,13 +58,13 @@ namespace MELROLOR.ImageImport
                             // The normal is the tangent turned 90° about world Z, so it lies in
                             // the XY plane only when the spline does.
                             var normal = tangent.RotateBy(Math.PI / 2, Vector3d.ZAxis).GetNormal();
-                            var killPoint = pt - normal * offsetY;
+                            var dotPoint = pt - normal * offsetY;
 
                             System.Drawing.Color pixel = img.GetPixel(x, y);
-                            var db = new DBPoint(killPoint);
-                            db.Color = Autodesk.AutoCAD.Colors.Color.FromRgb(pixel.R, pixel.G, pixel.B);
+                            var dot = new DBPoint(dotPoint);
+                            dot.Color = Autodesk.AutoCAD.Colors.Color.FromRgb(pixel.R, pixel.G, pixel.B);
 
-                            tr.CurrentSpace.AddEntity(db);
+                            tr.CurrentSpace.AddEntity(dot);
                         }
                     }
 

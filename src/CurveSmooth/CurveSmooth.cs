@@ -16,7 +16,6 @@ namespace MELROLOR.CurveSmooth
         [CommandMethod("curveToSpline")]
         public static void curveToSpline()
         {
-            List<Curve> curveAll = new List<Curve>();
             PromptSelectionOptions ppo = new PromptSelectionOptions();
             ppo.MessageForAdding = "\n请选择需要转换成样条曲线的多段线";
             // The filter accepts both heavy POLYLINE and lightweight LWPOLYLINE entities, grouped
@@ -24,8 +23,8 @@ namespace MELROLOR.CurveSmooth
             SelectionFilter sf = new SelectionFilter(new TypedValue[]
             {
                 new TypedValue((int)DxfCode.Operator, "<or"),
-                new TypedValue(Convert.ToInt32(DxfCode.Start), "POLYLINE"),
-                new TypedValue(Convert.ToInt32(DxfCode.Start), "LWPOLYLINE"),
+                new TypedValue((int)DxfCode.Start, "POLYLINE"),
+                new TypedValue((int)DxfCode.Start, "LWPOLYLINE"),
                 new TypedValue((int)DxfCode.Operator, "or>")
             });
             var returnResult = Env.Editor.GetSelection(ppo, sf);
@@ -42,8 +41,8 @@ namespace MELROLOR.CurveSmooth
                     Point3dCollection pts = new Point3dCollection();
                     for (int i = 0; i < (int)pl.EndParam + (pl.Closed ? 0 : 1); i++)
                         pts.Add(pl.GetPointAtParameter(i));
-                    Spline splineTmp = new Spline(pts, 1, 1);
-                    trans.CurrentSpace.AddEntity(splineTmp);
+                    Spline spline = new Spline(pts, 1, 1);
+                    trans.CurrentSpace.AddEntity(spline);
                 }
             }
         }

@@ -24,14 +24,14 @@ namespace MELROLOR.CurveToBox
                 if (curs == null) return;
                 // Pieces come back as new curves, so colouring and adding them leaves the selected
                 // originals untouched.
-                List<Curve> hatch = curs.ToList().BreakCurve();
-                hatch.ForEach(t =>
+                List<Curve> pieces = curs.ToList().BreakCurve();
+                pieces.ForEach(t =>
                  {
                      // Colour index 1 is red; ForWrite opens each piece for writing before the
                      // change.
                      t.ForWrite(e => e.ColorIndex = 1);
                  });
-                dBTrans.CurrentSpace.AddEntity(hatch);
+                dBTrans.CurrentSpace.AddEntity(pieces);
             }
         }
     }

@@ -40,10 +40,10 @@ namespace MELROLOR.WaveHolePattern
             PromptIntegerOptions promptInterpolatedCurveSegmentNumberOption = new PromptIntegerOptions("请输入等分数量（例如20）:\n ");
             promptInterpolatedCurveSegmentNumberOption.DefaultValue = 20;
             promptInterpolatedCurveSegmentNumberOption.AllowNone = true;
-            PromptIntegerResult numSplinesResult1 = ed.GetInteger(promptInterpolatedCurveSegmentNumberOption);
-            if (numSplinesResult1.Status != PromptStatus.OK)
+            PromptIntegerResult divisionsResult = ed.GetInteger(promptInterpolatedCurveSegmentNumberOption);
+            if (divisionsResult.Status != PromptStatus.OK)
                 return;
-            int numSplines1 = numSplinesResult1.Value;
+            int divisions = divisionsResult.Value;
 
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
@@ -72,14 +72,14 @@ namespace MELROLOR.WaveHolePattern
 
                 // Create N interpolated splines between A and B
                 BlockTableRecord btr = (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite);
-                // Starting at 1 and stopping before numSplines1 draws only the inner curves: with
+                // Starting at 1 and stopping before divisions draws only the inner curves: with
                 // 20 divisions that is 19 splines and neither picked curve is copied. A value of 1
                 // or less draws nothing.
-                for (int j =1; j< numSplines1; j++)
+                for (int j =1; j< divisions; j++)
                 {
                     // u = j / N, for example j = 5, N = 20 gives 0.25 of the way from the first
                     // curve to the second.
-                    double u = (double)j / numSplines1; 
+                    double u = (double)j / divisions; 
                     Point3dCollection pts = new Point3dCollection();
                     for (int k = 0; k < basePts.Count; k++)
                     {

@@ -30,7 +30,7 @@ namespace MELROLOR.HoleInBox1
                                 new TypedValue((int)DxfCode.Operator, "<or"),
                                 new TypedValue((int)DxfCode.Start, "circle"),
                                 new TypedValue((int)DxfCode.Start, "POLYLINE"),
-                                new TypedValue(Convert.ToInt32(DxfCode.Start), "LWPOLYLINE"),
+                                new TypedValue((int)DxfCode.Start, "LWPOLYLINE"),
                                 new TypedValue((int)DxfCode.Operator, "or>")
 });
             PromptSelectionResult plRes = Env.Editor.GetSelection(opt, flt);
@@ -81,7 +81,7 @@ namespace MELROLOR.HoleInBox1
                                 new TypedValue((int)DxfCode.Operator, "<or"),
                                 new TypedValue((int)DxfCode.Start, "circle"),
                                 new TypedValue((int)DxfCode.Start, "POLYLINE"),
-                                new TypedValue(Convert.ToInt32(DxfCode.Start), "LWPOLYLINE"),
+                                new TypedValue((int)DxfCode.Start, "LWPOLYLINE"),
                                 new TypedValue((int)DxfCode.Operator, "or>")
                 });
                 PromptSelectionResult plRes1 = Env.Editor.GetSelection(opt1, flt1);

@@ -72,8 +72,8 @@ namespace MELROLOR.HoleSpaceing
                             new TypedValue((int)DxfCode.Operator, "<or"),
                             new TypedValue((int)DxfCode.Start, "circle"),
                             new TypedValue((int)DxfCode.Start, "POLYLINE"),
-                            new TypedValue(Convert.ToInt32(DxfCode.Start), "LWPOLYLINE"),
-                            new TypedValue(Convert.ToInt32(DxfCode.Start), "ELLIPSE"),
+                            new TypedValue((int)DxfCode.Start, "LWPOLYLINE"),
+                            new TypedValue((int)DxfCode.Start, "ELLIPSE"),
                             new TypedValue((int)DxfCode.Operator, "or>"),
                         });
                         PromptSelectionResult ptRSelection = Env.Editor.GetSelection(promptOpSetVertices, selectionFilter);
@@ -149,8 +149,8 @@ namespace MELROLOR.HoleSpaceing
                             new TypedValue((int)DxfCode.Operator, "<or"),
                             new TypedValue((int)DxfCode.Start, "circle"),
                             new TypedValue((int)DxfCode.Start, "POLYLINE"),
-                            new TypedValue(Convert.ToInt32(DxfCode.Start), "LWPOLYLINE"),
-                            new TypedValue(Convert.ToInt32(DxfCode.Start), "ELLIPSE"),
+                            new TypedValue((int)DxfCode.Start, "LWPOLYLINE"),
+                            new TypedValue((int)DxfCode.Start, "ELLIPSE"),
                             new TypedValue((int)DxfCode.Operator, "or>"),
                     });
                     PromptSelectionResult ptRSelection = Env.Editor.GetSelection(promptOpSetVertices, selectionFilter);
@@ -211,8 +211,8 @@ namespace MELROLOR.HoleSpaceing
                     new TypedValue((int)DxfCode.Operator, "<or"),
                     new TypedValue((int)DxfCode.Start, "circle"),
                     new TypedValue((int)DxfCode.Start, "POLYLINE"),
-                    new TypedValue(Convert.ToInt32(DxfCode.Start), "LWPOLYLINE"),
-                    new TypedValue(Convert.ToInt32(DxfCode.Start), "ELLIPSE"),
+                    new TypedValue((int)DxfCode.Start, "LWPOLYLINE"),
+                    new TypedValue((int)DxfCode.Start, "ELLIPSE"),
                     new TypedValue((int)DxfCode.Operator, "or>"),
             });
             PromptSelectionResult ptRSelection = Env.Editor.GetSelection(promptOpSetVertices, selectionFilter);

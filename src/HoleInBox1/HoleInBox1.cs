@@ -18,11 +18,9 @@ namespace MELROLOR.HoleInBox1
         public static void holeBox1()
         {
             AxisCol axisCol = new AxisCol();
-            Tolerance p = new Tolerance(0.01, 0.01);
+            Tolerance tolerance = new Tolerance(0.01, 0.01);
             List<PointParameter> holes = new List<PointParameter>();
-            List<PointParameter> temp1 = new List<PointParameter>();
-            List<PointParameter> temp = new List<PointParameter>();
-            List<List<PointParameter>> wait1 = new List<List<PointParameter>>();
+            List<List<PointParameter>> holeRows = new List<List<PointParameter>>();
             PromptSelectionOptions opt = new PromptSelectionOptions();
             opt.MessageForAdding = "\n请选择要放进分格的孔";
             SelectionFilter flt = new SelectionFilter(new TypedValue[]
@@ -59,11 +57,11 @@ namespace MELROLOR.HoleInBox1
                 }
                 double divSize = 0.1;
                 // Holes are sorted from top to bottom, then grouped into rows and aligned with
-                // divSize as the tolerance. wait1[row][col] is later indexed in parallel with
+                // divSize as the tolerance. holeRows[row][col] is later indexed in parallel with
                 // yAxisCol and xAxisCol.
-                wait1 = HoleAlign.HoleAlign.DividePoints(holes.OrderByDescending(o => o.centerPt.Y).ToList(), divSize);
-                wait1 = HoleAlign.HoleAlign.pListYAlign(wait1);
-                wait1 = HoleAlign.HoleAlign.pListRowOrder(wait1, divSize);
+                holeRows = HoleAlign.HoleAlign.DividePoints(holes.OrderByDescending(o => o.centerPt.Y).ToList(), divSize);
+                holeRows = HoleAlign.HoleAlign.pListYAlign(holeRows);
+                holeRows = HoleAlign.HoleAlign.pListRowOrder(holeRows, divSize);
 
                 PromptDoubleResult pDouble1 = Env.Editor.GetDistance("\n请输入水平间距(中心间距)");
                 if (pDouble1.Status != PromptStatus.OK) { return; }
@@ -145,7 +143,7 @@ namespace MELROLOR.HoleInBox1
 
                             // The test checks that opposite corners are right angles. Anything
                             // that fails it is recorded as special and given no grid.
-                            if (v1.IsPerpendicularTo(v2, p) && v3.IsPerpendicularTo(v4, p))
+                            if (v1.IsPerpendicularTo(v2, tolerance) && v3.IsPerpendicularTo(v4, tolerance))
                             {
                                 double pw = curboundInfo.MaxX - curboundInfo.MinX - axisCol.edgeDistance * 2;
                                 double ph = curboundInfo.MaxY - curboundInfo.MinY - axisCol.edgeDistance * 2;
@@ -244,7 +242,6 @@ namespace MELROLOR.HoleInBox1
                 axisCol.xAxisCol.Sort();
                 axisCol.yAxisCol.Sort();
                 axisCol.yAxisCol.Reverse();
-                Dictionary<BorderParameter, double[]> calPurposeOffSet = new Dictionary<BorderParameter, double[]>();
 
                 double x1 = 0;
                 double x2 = 0;
@@ -291,14 +288,14 @@ namespace MELROLOR.HoleInBox1
                 // Only as many rows and columns are filled as both the grid and the picked holes
                 // allow. This uses the first row's hole count for every row.
                 int minx = axisCol.xAxisCol.Count;
-                if (wait1[0].Count < minx)
+                if (holeRows[0].Count < minx)
                 {
-                    minx = wait1[0].Count;
+                    minx = holeRows[0].Count;
                 }
                 int miny = axisCol.yAxisCol.Count;
-                if (wait1.Count < miny)
+                if (holeRows.Count < miny)
                 {
-                    miny = wait1.Count;
+                    miny = holeRows.Count;
                 }
 
                 for (int i = 0; i < minx; i++)
@@ -310,11 +307,10 @@ namespace MELROLOR.HoleInBox1
                         // row. This skips gaps between cells of different heights.
                         if (!axisCol.xCount[axisCol.xAxisCol[i]].Contains(axisCol.yAxisCol[j])) continue;
 
-                        PointParameter o = wait1[j][i];
-                        Entity ent = wait1[j][i].cuId.GetObject<Entity>(OpenMode.ForWrite).Clone() as Entity;
+                        Entity ent = holeRows[j][i].cuId.GetObject<Entity>(OpenMode.ForWrite).Clone() as Entity;
                         // The clone is moved from its original centre, which is its bounding-box
                         // midpoint, to the grid point. The source entity itself stays where it is.
-                        ent.Move(wait1[j][i].originalCenterPt, new Point3d(axisCol.xAxisCol[i], axisCol.yAxisCol[j], 0));
+                        ent.Move(holeRows[j][i].originalCenterPt, new Point3d(axisCol.xAxisCol[i], axisCol.yAxisCol[j], 0));
                         trans.CurrentSpace.AddEntity(ent);
                     }
                 }

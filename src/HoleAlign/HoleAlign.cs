@@ -318,13 +318,13 @@ namespace MELROLOR.HoleAlign
         for (int i = 0; i < tem.Count; i++)
         {
           PointSimpleParameter start = tem[i][0];
-          double minY = start.centerPt.Y;
+          double rowY = start.centerPt.Y;
           for (int j = 1; j < tem[i].Count; j++)
           {
             PointSimpleParameter pointParameter = tem[i][j];
 
             pointParameter.cuId.GetObject<Entity>(OpenMode.ForWrite)
-              .Move(pointParameter.centerPt, new Point3d(pointParameter.centerPt.X, minY, 0));
+              .Move(pointParameter.centerPt, new Point3d(pointParameter.centerPt.X, rowY, 0));
           }
         }
       }
@@ -397,13 +397,12 @@ namespace MELROLOR.HoleAlign
         for (int i = 0; i < tem.Count; i++)
         {
           PointSimpleParameter start = tem[i][0];
-          // Despite its name, this holds an X value.
-          double minY = start.centerPt.X;
+          double columnX = start.centerPt.X;
           for (int j = 1; j < tem[i].Count; j++)
           {
             PointSimpleParameter pointParameter = tem[i][j];
             pointParameter.cuId.GetObject<Entity>(OpenMode.ForWrite)
-              .Move(pointParameter.centerPt, new Point3d(minY, pointParameter.centerPt.Y, 0));
+              .Move(pointParameter.centerPt, new Point3d(columnX, pointParameter.centerPt.Y, 0));
           }
         }
       }

@@ -85,7 +85,7 @@ namespace MELROLOR.HoleAlign
           double minRadius = 1000000.0;
           double maxRadius = 0.0;
           List<PointParameter> plist = new List<PointParameter>();
-          List<List<PointParameter>> tem = new List<List<PointParameter>>();
+          List<List<PointParameter>> rows = new List<List<PointParameter>>();
           for (int i = 0; i < selectCurveList.Count; i++)
           {
             Curve curve = selectCurveList[i];
@@ -109,18 +109,18 @@ namespace MELROLOR.HoleAlign
               maxRadius = x;
           }
           // DividePoints expects points sorted from top to bottom.
-          List<PointParameter> tem1 = plist.OrderByDescending(o => o.centerPt.Y).ToList();
-          tem = DividePoints(tem1, LineSpacing);
-          tem = pListYAlign(tem);
+          List<PointParameter> sortedPoints = plist.OrderByDescending(o => o.centerPt.Y).ToList();
+          rows = DividePoints(sortedPoints, LineSpacing);
+          rows = pListYAlign(rows);
           //检查孔位，是否度缺失分孔，提示是否需要补孔
           bool judge = false;
           // The default template is a copy of the first selected hole; the chosen fill shape replaces
           // it before any hole is filled.
           Entity tempHole = selectCurveList[0].Clone() as Entity;
-          for (int i = 1; i < tem.Count; i++)
+          for (int i = 1; i < rows.Count; i++)
           {
             // Rows with unequal counts mean some grid positions are empty.
-            if (tem[0].Count != tem[i].Count)
+            if (rows[0].Count != rows[i].Count)
             {
               judge = true;
               break;
@@ -128,15 +128,15 @@ namespace MELROLOR.HoleAlign
           }
           if (judge)
           {
-            PromptKeywordOptions pKeyOpts1 = new PromptKeywordOptions("\n" + "部分位置孔缺失，是否需要补全");
-            pKeyOpts1.Keywords.Add("n", "n", "否(N)", true, true);
-            pKeyOpts1.Keywords.Add("y", "y", "是(Y)", true, true);
-            pKeyOpts1.Keywords.Default = "y";
-            pKeyOpts1.AllowNone = true;
-            PromptResult pKeyRes1 = Env.Editor.GetKeywords(pKeyOpts1);
-            if (pKeyRes1.Status == PromptStatus.OK)
+            PromptKeywordOptions fillKeyOpts = new PromptKeywordOptions("\n" + "部分位置孔缺失，是否需要补全");
+            fillKeyOpts.Keywords.Add("n", "n", "否(N)", true, true);
+            fillKeyOpts.Keywords.Add("y", "y", "是(Y)", true, true);
+            fillKeyOpts.Keywords.Default = "y";
+            fillKeyOpts.AllowNone = true;
+            PromptResult fillKeyRes = Env.Editor.GetKeywords(fillKeyOpts);
+            if (fillKeyRes.Status == PromptStatus.OK)
             {
-              if (pKeyRes1.StringResult == "y")
+              if (fillKeyRes.StringResult == "y")
               {
                 //选择补孔直径
                 PromptDoubleOptions promptDouble1 = new PromptDoubleOptions("\n请输入补孔的直径尺寸, 现有孔径区间为" +
@@ -147,34 +147,34 @@ namespace MELROLOR.HoleAlign
                 // Stays 0 unless the user asks for filling; at 0 no placeholder is drawn later.
                 smallHoleRadius = promptValue1.Value;
                 //选择补孔形状
-                PromptKeywordOptions pKeyOpts2 = new PromptKeywordOptions("\n" + "选择孔形状");
-                pKeyOpts2.Keywords.Add("s", "s", "三角形(S)", true, true);
-                pKeyOpts2.Keywords.Add("z", "z", "正方形(Z)", true, true);
-                pKeyOpts2.Keywords.Add("l", "l", "六边形(L)", true, true);
-                pKeyOpts2.Keywords.Add("y", "y", "圆(Y)", true, true);
-                pKeyOpts2.Keywords.Add("d", "d", "与现有孔一致(d)", true, true);
-                pKeyOpts2.Keywords.Default = "d";
-                pKeyOpts2.AllowNone = true;
-                PromptResult pKeyRes2 = Env.Editor.GetKeywords(pKeyOpts2);
-                if (pKeyRes2.Status == PromptStatus.OK)
+                PromptKeywordOptions shapeKeyOpts = new PromptKeywordOptions("\n" + "选择孔形状");
+                shapeKeyOpts.Keywords.Add("s", "s", "三角形(S)", true, true);
+                shapeKeyOpts.Keywords.Add("z", "z", "正方形(Z)", true, true);
+                shapeKeyOpts.Keywords.Add("l", "l", "六边形(L)", true, true);
+                shapeKeyOpts.Keywords.Add("y", "y", "圆(Y)", true, true);
+                shapeKeyOpts.Keywords.Add("d", "d", "与现有孔一致(d)", true, true);
+                shapeKeyOpts.Keywords.Default = "d";
+                shapeKeyOpts.AllowNone = true;
+                PromptResult shapeKeyRes = Env.Editor.GetKeywords(shapeKeyOpts);
+                if (shapeKeyRes.Status == PromptStatus.OK)
                 {
                   //设立临时Hole
-                  Entity hole = tem[0][0].cuId.GetObject(OpenMode.ForWrite) as Entity;
+                  Entity hole = rows[0][0].cuId.GetObject(OpenMode.ForWrite) as Entity;
                   tempHole.Dispose();
-                  if (pKeyRes2.StringResult == "s")
+                  if (shapeKeyRes.StringResult == "s")
                   {
                     // The shape builders are given half the entered size, centred on the origin.
                     tempHole = HoleShape.HoleShape.CreatTriangle(new Point3d(0, 0, 0), Math.Abs(smallHoleRadius / 2), null);
                   }
-                  else if (pKeyRes2.StringResult == "z")
+                  else if (shapeKeyRes.StringResult == "z")
                   {
                     tempHole = HoleShape.HoleShape.CreatSquare(new Point3d(0, 0, 0), Math.Abs(smallHoleRadius / 2), null);
                   }
-                  else if (pKeyRes2.StringResult == "l")
+                  else if (shapeKeyRes.StringResult == "l")
                   {
                     tempHole = HoleShape.HoleShape.CreatPolygen(new Point3d(0, 0, 0), Math.Abs(smallHoleRadius / 2), null);
                   }
-                  else if (pKeyRes2.StringResult == "y")
+                  else if (shapeKeyRes.StringResult == "y")
                   {
                     tempHole = HoleShape.HoleShape.CreatCircle(new Point3d(0, 0, 0), Math.Abs(smallHoleRadius / 2), null);
                   }
@@ -208,12 +208,12 @@ namespace MELROLOR.HoleAlign
           }
           // Fills in the grid columns; this runs even when filling was declined, but then no
           // placeholders are drawn.
-          tem = pListRowOrder(tem, LineSpacing, smallHoleRadius);
-          for (int i = 0; i < tem.Count; i++)
+          rows = pListRowOrder(rows, LineSpacing, smallHoleRadius);
+          for (int i = 0; i < rows.Count; i++)
           {
-            for (int j = 0; j < tem[i].Count; j++)
+            for (int j = 0; j < rows[i].Count; j++)
             {
-              PointParameter pointParameter = tem[i][j];
+              PointParameter pointParameter = rows[i][j];
               if (pointParameter.holeExist)
               {
                 //孔存在且需要重排

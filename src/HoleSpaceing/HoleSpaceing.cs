@@ -44,15 +44,15 @@ namespace MELROLOR.HoleSpaceing
                 if (pKeyRes.StringResult == "w")
                 {
                     Point3d originalPoint;
-                    PromptKeywordOptions pKeyOpts1 = new PromptKeywordOptions("\n请选择拉伸方向");
-                    pKeyOpts1.Keywords.Add("h", "h", "水平拉伸(h)", true, true);
-                    pKeyOpts1.Keywords.Add("v", "v", "垂直拉伸(v)", true, true);
-                    pKeyOpts1.Keywords.Default = "h";
-                    pKeyOpts1.AllowNone = true;
-                    PromptResult pKeyRes1 = Env.Editor.GetKeywords(pKeyOpts1);
-                    if (pKeyRes1.Status == PromptStatus.OK)
+                    PromptKeywordOptions directionKeyOpts = new PromptKeywordOptions("\n请选择拉伸方向");
+                    directionKeyOpts.Keywords.Add("h", "h", "水平拉伸(h)", true, true);
+                    directionKeyOpts.Keywords.Add("v", "v", "垂直拉伸(v)", true, true);
+                    directionKeyOpts.Keywords.Default = "h";
+                    directionKeyOpts.AllowNone = true;
+                    PromptResult directionKeyRes = Env.Editor.GetKeywords(directionKeyOpts);
+                    if (directionKeyRes.Status == PromptStatus.OK)
                     {
-                        if (pKeyRes1.StringResult == "v")
+                        if (directionKeyRes.StringResult == "v")
                         {
                             //是否水平拉伸
                             WH = false;

@@ -172,13 +172,13 @@ namespace MELROLOR.HoleSpaceing
                     // The distance between the two picked holes is the measured spacing; the new
                     // spacing divided by it is the scale factor for every centre. Example:
                     // measured 10 and wanted 12 gives sizePer 1.2, so a centre 50 from the base
-                    // point ends up 60 away. Picking the same point twice makes loca zero.
-                    double loca = pt1.DistanceTo(pt2);
-                    Env.Editor.WriteMessage("\n两孔间距为{0}mm", Math.Round(loca, 2));
+                    // point ends up 60 away. Picking the same point twice makes measuredSpacing zero.
+                    double measuredSpacing = pt1.DistanceTo(pt2);
+                    Env.Editor.WriteMessage("\n两孔间距为{0}mm", Math.Round(measuredSpacing, 2));
                     PromptDoubleResult getDouble = Env.Editor.GetDistance("输入期望的孔间距");
                     if (getDouble.Status != PromptStatus.OK)
                         return;
-                    double sizePer = getDouble.Value / loca;
+                    double sizePer = getDouble.Value / measuredSpacing;
 
                     for (int i = 0; i < ptRSelection.Value.Count; i++)
                     {

@@ -45,7 +45,7 @@ namespace MELROLOR.Tests
                 Assert.All(rows[i], p =>
                 {
                     Assert.Equal(100 - 10 * i, p.centerPt.Y);
-                    if (!p.holeExist) Assert.Equal(new double[] { 3, 3 }, p.radius);
+                    if (!p.holeExist) Assert.Equal(new double[] { 3, 3 }, p.size);
                 });
         }
     }

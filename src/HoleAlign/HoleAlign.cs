@@ -101,7 +101,7 @@ namespace MELROLOR.HoleAlign
               centerPt = p,
               originalCenterPt = new Point3d(p.X, p.Y, 0),
               holeExist = true,
-              radius = new double[] { x, y }
+              size = new double[] { x, y }
             });
             if (x < minRadius)
               minRadius = x;
@@ -557,7 +557,7 @@ namespace MELROLOR.HoleAlign
                   p.centerPt = new Point3d(SortedPointList[i][count].centerPt.X,
                     SortedPointList[j][0].centerPt.Y, 0);
                   p.holeExist = false;
-                  p.radius = new double[] { smallHoleRadius, smallHoleRadius };
+                  p.size = new double[] { smallHoleRadius, smallHoleRadius };
                   SortedPointList[j].Insert(count, p);
                 }
               }
@@ -569,7 +569,7 @@ namespace MELROLOR.HoleAlign
                 p1.centerPt = new Point3d(SortedPointList[0][count].centerPt.X,
                   SortedPointList[i][0].centerPt.Y, 0);
                 p1.holeExist = false;
-                p1.radius = new double[] { smallHoleRadius, smallHoleRadius };
+                p1.size = new double[] { smallHoleRadius, smallHoleRadius };
                 SortedPointList[i].Insert(count, p1);
                 continue;
               }
@@ -584,7 +584,7 @@ namespace MELROLOR.HoleAlign
                 p1.centerPt = new Point3d(SortedPointList[i][count].centerPt.X,
                   SortedPointList[i1][0].centerPt.Y, 0);
                 p1.holeExist = false;
-                p1.radius = new double[] { smallHoleRadius, smallHoleRadius };
+                p1.size = new double[] { smallHoleRadius, smallHoleRadius };
                 //遍历 不到新增点，的和新增点都插入新孔，前提是增加点的长度大于等于已有的点
                 SortedPointList[i1].Insert(count, p1);
               }
@@ -602,7 +602,7 @@ namespace MELROLOR.HoleAlign
               p1.centerPt = new Point3d(SortedPointList[0][count].centerPt.X,
                 SortedPointList[i][0].centerPt.Y, 0);
               p1.holeExist = false;
-              p1.radius = new double[] { smallHoleRadius, smallHoleRadius };
+              p1.size = new double[] { smallHoleRadius, smallHoleRadius };
               SortedPointList[i].Insert(count, p1);
             }
             else if (i == SortedPointList.Count - 1)
@@ -631,7 +631,7 @@ namespace MELROLOR.HoleAlign
     /// Holds the bounding-box width and height as measured, not half of them; placeholder holes
     /// store the entered fill size here in both slots.
     /// </summary>
-    public double[] radius { get; set; }//孔尺寸
+    public double[] size { get; set; }//孔尺寸
     /// <summary>
     /// False marks a grid slot with no drawing object behind it; such slots have no cuId and are
     /// filled by cloning the template hole.

@@ -40,7 +40,7 @@ namespace MELROLOR.HoleInBox1
                 {
                     Curve cu = trans.GetObject<Curve>(plRes.Value[i].ObjectId);
                     // The centre is taken as the middle of the bounding box. Both extents are
-                    // stored as radius for circles and polylines alike.
+                    // stored as size for circles and polylines alike.
                     BoundingInfo cuboundInfo = cu.GetBoundingBoxEx();
                     double cuWidth = cuboundInfo.MaxX - cuboundInfo.MinX;
                     double cuHeight = cuboundInfo.MaxY - cuboundInfo.MinY;
@@ -52,7 +52,7 @@ namespace MELROLOR.HoleInBox1
                         centerPt = curPoint,
                         originalCenterPt = new Point3d(curPoint.X, curPoint.Y, 0),
                         holeExist = true,
-                        radius = new double[] { cuWidth, cuHeight },
+                        size = new double[] { cuWidth, cuHeight },
                     });
                 }
                 double divSize = 0.1;

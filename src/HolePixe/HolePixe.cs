@@ -63,7 +63,7 @@ namespace MELROLOR.HolePixe
                         centerPt = centerPt, 
                         originalCenterPt = new Point3d(centerPt.X, centerPt.Y, 0), 
                         holeExist = true, 
-                        radius = new double[] {sourceWidth, sourceHeight }
+                        size = new double[] {sourceWidth, sourceHeight }
                     });
                     if (sourceWidth < minCirR)
                         minCirR = sourceWidth;
@@ -100,7 +100,7 @@ namespace MELROLOR.HolePixe
                         for (int j = 0; j < resultList[i].Count; j++)
                         {
                             var hole = resultList[i][j];
-                            if (hole.radius[0] == 0)
+                            if (hole.size[0] == 0)
                                 picture.SetPixel(j, i, Color.FromArgb(255, 255, 255));
                             else
                                 picture.SetPixel(j, i, Color.FromArgb(0, 0, 0));
@@ -118,7 +118,7 @@ namespace MELROLOR.HolePixe
                             // inverted, so the widest hole is black (0) and the narrowest is
                             // 255-bottom. Example: min 2, max 6, bottom 10, width 4 gives 122,
                             // then 132, then pixel 123.
-                            int pixeValue = (int)((hole.radius[0] - minCirR) * (255 - bottom) / (maxCirR - minCirR));
+                            int pixeValue = (int)((hole.size[0] - minCirR) * (255 - bottom) / (maxCirR - minCirR));
                             pixeValue = pixeValue + bottom;
                             pixeValue = 255 - pixeValue;
                             // After inversion the value can exceed 255 only when a width lies

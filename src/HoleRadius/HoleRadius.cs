@@ -120,7 +120,7 @@ namespace MELROLOR.HoleRadius
                         originalCenterPt = originalCenterPt,
                         holeExist = true,
                         holeEdit = false,
-                        radius = new[] { width, height },
+                        size = new[] { width, height },
                         vertexCount = bulgeNum,
 
                     };

@@ -21,7 +21,7 @@ namespace MELROLOR.HoleRadius
         /// Element 0 holds the bounding-box X extent and element 1 holds the Y extent, as full
         /// widths rather than radii.
         /// </summary>
-        public double[] radius
+        public double[] size
         { get; set; }
 
         public bool holeExist

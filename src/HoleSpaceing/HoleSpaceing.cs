@@ -236,7 +236,7 @@ namespace MELROLOR.HoleSpaceing
                         centerPt = centrPoint,
                         originalCenterPt = new Point3d(centrPoint.X, centrPoint.Y, 0),
                         holeExist = true,
-                        radius = new double[] { xLenth, yLenth },
+                        size = new double[] { xLenth, yLenth },
                     });
                 }
                 // Row-grouping tolerance passed to the grouping and ordering calls; centres are

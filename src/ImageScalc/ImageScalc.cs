@@ -38,7 +38,7 @@ namespace MELROLOR.ImageScalc
                     double width = box.MaxX - box.MinX;
                     double height = box.MaxY - box.MinY;
                     // Taking the centre from the bounding box treats circles and polylines alike;
-                    // radius holds the full width and height, not a half-size.
+                    // size holds the full width and height, not a half-size.
                     var center = new Point3d(box.MinX + width / 2, box.MinY + height / 2, 0);
                     pconts.Add(new PointParameter()
                     {
@@ -46,7 +46,7 @@ namespace MELROLOR.ImageScalc
                         centerPt = center,
                         originalCenterPt = new Point3d(center.X, center.Y, 0),
                         holeExist = true,
-                        radius = new double[] { width, height },
+                        size = new double[] { width, height },
                     });
                     if (width < minPrad)
                         minPrad = width;
@@ -59,7 +59,7 @@ namespace MELROLOR.ImageScalc
                 var basePt = sameY[0].centerPt;
                 // Scaling by the inverse of the top hole's width gives the template unit width, so
                 // a later Scale by an interpolated width yields a hole of exactly that width.
-                template.Scale(basePt, 1 / sameY[0].radius[0]);
+                template.Scale(basePt, 1 / sameY[0].size[0]);
                 list_pconts = HoleAlign.HoleAlign.DividePoints(sameY, error);
                 list_pconts = HoleAlign.HoleAlign.pListYAlign(list_pconts);
                 list_pconts = HoleAlign.HoleAlign.pListRowOrder(list_pconts, error);
@@ -117,7 +117,7 @@ namespace MELROLOR.ImageScalc
                     {
                         // Grid entries with zero width are not erased; every other source hole is
                         // replaced by the new pattern.
-                        if (list_pconts[i][j].radius[0] != 0)
+                        if (list_pconts[i][j].size[0] != 0)
                             tr.GetObject<Entity>(list_pconts[i][j].cuId, OpenMode.ForWrite).Erase();
                     }
                 }
@@ -151,10 +151,10 @@ namespace MELROLOR.ImageScalc
                     y0 = Math.Max(0, Math.Min(pointParameters.Count - 1, y0));
                     y1 = Math.Max(0, Math.Min(pointParameters.Count - 1, y1));
 
-                    double v1 = pointParameters[y0][x0].radius[0]; // 左上
-                    double v2 = pointParameters[y0][x1].radius[0]; // 右上
-                    double v3 = pointParameters[y1][x0].radius[0]; // 左下
-                    double v4 = pointParameters[y1][x1].radius[0]; // 右下
+                    double v1 = pointParameters[y0][x0].size[0]; // 左上
+                    double v2 = pointParameters[y0][x1].size[0]; // 右上
+                    double v3 = pointParameters[y1][x0].size[0]; // 左下
+                    double v4 = pointParameters[y1][x1].size[0]; // 右下
 
                     double dx = x - x0;
                     double dy = y - y0;

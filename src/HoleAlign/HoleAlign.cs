@@ -252,9 +252,9 @@ namespace MELROLOR.HoleAlign
       using (new DBTrans())
       {
         List<PointSimpleParameter> plist = new List<PointSimpleParameter>();
-        List<PointSimpleParameter> tem1 = new List<PointSimpleParameter>();
-        List<PointSimpleParameter> tem2 = new List<PointSimpleParameter>();
-        List<List<PointSimpleParameter>> tem = new List<List<PointSimpleParameter>>();
+        List<PointSimpleParameter> sortedPoints = new List<PointSimpleParameter>();
+        List<PointSimpleParameter> group = new List<PointSimpleParameter>();
+        List<List<PointSimpleParameter>> rows = new List<List<PointSimpleParameter>>();
         for (int i = 0; i < curves.Count; i++)
         {
           Curve curve = curves[i];
@@ -268,60 +268,60 @@ namespace MELROLOR.HoleAlign
             centerPt = p
           });
         }
-        tem1 = plist.OrderByDescending(o => o.centerPt.Y).ToList();
-        for (int i = 0; i < tem1.Count - 1; i++)
+        sortedPoints = plist.OrderByDescending(o => o.centerPt.Y).ToList();
+        for (int i = 0; i < sortedPoints.Count - 1; i++)
         {
-          if (Math.Abs(tem1[i].centerPt.Y - tem1[i + 1].centerPt.Y) <= LineSpacing)
+          if (Math.Abs(sortedPoints[i].centerPt.Y - sortedPoints[i + 1].centerPt.Y) <= LineSpacing)
           {
 
-            if (tem2.Count > 0)
+            if (group.Count > 0)
             {
               // A run of close neighbours can still span more than the tolerance; once a point is
               // farther than that from the group's first member, the group is closed and a new one
               // begins.
-              if (Math.Abs(tem1[i].centerPt.Y - tem2[0].centerPt.Y) > LineSpacing)
+              if (Math.Abs(sortedPoints[i].centerPt.Y - group[0].centerPt.Y) > LineSpacing)
               {
-                tem.Add(tem2.ToList());
-                tem2.Clear();
+                rows.Add(group.ToList());
+                group.Clear();
               }
             }
-            tem2.Add(tem1[i]);
+            group.Add(sortedPoints[i]);
             // The loop stops one short of the end, so the last point is added here when it belongs
             // with the current group.
-            if (tem1.Count - 2 == i)
+            if (sortedPoints.Count - 2 == i)
             {
-              tem2.Add(tem1[i + 1]);
-              tem.Add(tem2.ToList());
-              tem2.Clear();
+              group.Add(sortedPoints[i + 1]);
+              rows.Add(group.ToList());
+              group.Clear();
             }
           }
           else
           {
             if (i == 0)
             {
-              tem.Add(new List<PointSimpleParameter>() { tem1[i] });
+              rows.Add(new List<PointSimpleParameter>() { sortedPoints[i] });
             }
             else
             {
-              tem2.Add(tem1[i]);
-              tem.Add(tem2.ToList());
-              tem2.Clear();
+              group.Add(sortedPoints[i]);
+              rows.Add(group.ToList());
+              group.Clear();
               // The same applies when the last point stands apart: it becomes a group of its own.
-              if (tem1.Count - 2 == i)
+              if (sortedPoints.Count - 2 == i)
               {
-                tem.Add(new List<PointSimpleParameter>() { tem1[i + 1] });
+                rows.Add(new List<PointSimpleParameter>() { sortedPoints[i + 1] });
               }
             }
           }
         }
         //和addin封闭，不可能复用内部函数，排序算法主要就几行，所以有点重复就懒得写子程序
-        for (int i = 0; i < tem.Count; i++)
+        for (int i = 0; i < rows.Count; i++)
         {
-          PointSimpleParameter start = tem[i][0];
+          PointSimpleParameter start = rows[i][0];
           double rowY = start.centerPt.Y;
-          for (int j = 1; j < tem[i].Count; j++)
+          for (int j = 1; j < rows[i].Count; j++)
           {
-            PointSimpleParameter pointParameter = tem[i][j];
+            PointSimpleParameter pointParameter = rows[i][j];
 
             pointParameter.cuId.GetObject<Entity>(OpenMode.ForWrite)
               .Move(pointParameter.centerPt, new Point3d(pointParameter.centerPt.X, rowY, 0));
@@ -338,9 +338,9 @@ namespace MELROLOR.HoleAlign
       using (new DBTrans())
       {
         List<PointSimpleParameter> plist = new List<PointSimpleParameter>();
-        List<PointSimpleParameter> tem1 = new List<PointSimpleParameter>();
-        List<PointSimpleParameter> tem2 = new List<PointSimpleParameter>();
-        List<List<PointSimpleParameter>> tem = new List<List<PointSimpleParameter>>();
+        List<PointSimpleParameter> sortedPoints = new List<PointSimpleParameter>();
+        List<PointSimpleParameter> group = new List<PointSimpleParameter>();
+        List<List<PointSimpleParameter>> columns = new List<List<PointSimpleParameter>>();
         for (int i = 0; i < curves.Count; i++)
         {
           Curve curve = curves[i];
@@ -354,53 +354,53 @@ namespace MELROLOR.HoleAlign
             centerPt = p
           });
         }
-        tem1 = plist.OrderByDescending(o => o.centerPt.X).ToList();
-        for (int i = 0; i < tem1.Count - 1; i++)
+        sortedPoints = plist.OrderByDescending(o => o.centerPt.X).ToList();
+        for (int i = 0; i < sortedPoints.Count - 1; i++)
         {
-          if (Math.Abs(tem1[i].centerPt.X - tem1[i + 1].centerPt.X) <= LineSpacing)
+          if (Math.Abs(sortedPoints[i].centerPt.X - sortedPoints[i + 1].centerPt.X) <= LineSpacing)
           {
 
-            if (tem2.Count > 0)
+            if (group.Count > 0)
             {
-              if (Math.Abs(tem1[i].centerPt.X - tem2[0].centerPt.X) > LineSpacing)
+              if (Math.Abs(sortedPoints[i].centerPt.X - group[0].centerPt.X) > LineSpacing)
               {
-                tem.Add(tem2.ToList());
-                tem2.Clear();
+                columns.Add(group.ToList());
+                group.Clear();
               }
             }
-            tem2.Add(tem1[i]);
-            if (tem1.Count - 2 == i)
+            group.Add(sortedPoints[i]);
+            if (sortedPoints.Count - 2 == i)
             {
-              tem2.Add(tem1[i + 1]);
-              tem.Add(tem2.ToList());
-              tem2.Clear();
+              group.Add(sortedPoints[i + 1]);
+              columns.Add(group.ToList());
+              group.Clear();
             }
           }
           else
           {
             if (i == 0)
             {
-              tem.Add(new List<PointSimpleParameter>() { tem1[i] });
+              columns.Add(new List<PointSimpleParameter>() { sortedPoints[i] });
             }
             else
             {
-              tem2.Add(tem1[i]);
-              tem.Add(tem2.ToList());
-              tem2.Clear();
-              if (tem1.Count - 2 == i)
+              group.Add(sortedPoints[i]);
+              columns.Add(group.ToList());
+              group.Clear();
+              if (sortedPoints.Count - 2 == i)
               {
-                tem.Add(new List<PointSimpleParameter>() { tem1[i + 1] });
+                columns.Add(new List<PointSimpleParameter>() { sortedPoints[i + 1] });
               }
             }
           }
         }
-        for (int i = 0; i < tem.Count; i++)
+        for (int i = 0; i < columns.Count; i++)
         {
-          PointSimpleParameter start = tem[i][0];
+          PointSimpleParameter start = columns[i][0];
           double columnX = start.centerPt.X;
-          for (int j = 1; j < tem[i].Count; j++)
+          for (int j = 1; j < columns[i].Count; j++)
           {
-            PointSimpleParameter pointParameter = tem[i][j];
+            PointSimpleParameter pointParameter = columns[i][j];
             pointParameter.cuId.GetObject<Entity>(OpenMode.ForWrite)
               .Move(pointParameter.centerPt, new Point3d(columnX, pointParameter.centerPt.Y, 0));
           }

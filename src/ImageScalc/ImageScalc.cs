@@ -20,7 +20,7 @@ namespace MELROLOR.ImageScalc
             // Tolerance used to group holes into rows and order them.
             double error = 0.1;
             var pconts = new List<PointParameter>();
-            var list_pconts = new List<List<PointParameter>>();
+            var holeRows = new List<List<PointParameter>>();
             var sameY = new List<PointParameter>();
             var peo = new Autodesk.AutoCAD.EditorInput.PromptSelectionOptions();
             peo.MessageForAdding = "请选择孔(注意：需要先对齐孔径)\n";
@@ -60,17 +60,17 @@ namespace MELROLOR.ImageScalc
                 // Scaling by the inverse of the top hole's width gives the template unit width, so
                 // a later Scale by an interpolated width yields a hole of exactly that width.
                 template.Scale(basePt, 1 / sameY[0].size[0]);
-                list_pconts = HoleAlign.HoleAlign.DividePoints(sameY, error);
-                list_pconts = HoleAlign.HoleAlign.pListYAlign(list_pconts);
-                list_pconts = HoleAlign.HoleAlign.pListRowOrder(list_pconts, error);
+                holeRows = HoleAlign.HoleAlign.DividePoints(sameY, error);
+                holeRows = HoleAlign.HoleAlign.pListYAlign(holeRows);
+                holeRows = HoleAlign.HoleAlign.pListRowOrder(holeRows, error);
                 // The template is moved onto the first grid cell so that the scale base and the
                 // move base in the drawing loop are the same point.
-                template.Move(basePt, list_pconts[0][0].centerPt);
-                basePt = list_pconts[0][0].centerPt;
+                template.Move(basePt, holeRows[0][0].centerPt);
+                basePt = holeRows[0][0].centerPt;
                 // Spacing comes from the first two holes of the first row and the first holes of
                 // the first two rows, so the grid needs at least two rows and two columns.
-                var dx_hole = BaseTool.GetDistanceBetweenTwoPoint(list_pconts[0][0].centerPt, list_pconts[0][1].centerPt);
-                var dy_hole = BaseTool.GetDistanceBetweenTwoPoint(list_pconts[0][0].centerPt, list_pconts[1][0].centerPt);
+                var dx_hole = BaseTool.GetDistanceBetweenTwoPoint(holeRows[0][0].centerPt, holeRows[0][1].centerPt);
+                var dy_hole = BaseTool.GetDistanceBetweenTwoPoint(holeRows[0][0].centerPt, holeRows[1][0].centerPt);
 
                 var pt1 = Env.Editor.GetPoint("选择拉伸起始点\n");
                 if (pt1.Status != Autodesk.AutoCAD.EditorInput.PromptStatus.OK) return;
@@ -86,14 +86,14 @@ namespace MELROLOR.ImageScalc
                 dx = (-pt1.Value.X + pt2.Value.X) / dx_hole;
                 dy = (-pt1.Value.Y + pt2.Value.Y) / dy_hole;
                 // The stretch is refused when it leaves fewer than five columns or five rows.
-                if (Math.Abs(list_pconts[0].Count + dx) < 5 || Math.Abs(list_pconts.Count - dy) < 5)
+                if (Math.Abs(holeRows[0].Count + dx) < 5 || Math.Abs(holeRows.Count - dy) < 5)
                 {
                     Env.Editor.WriteMessage("拉伸后尺寸太小");
                     return;
                 }
                 // Rows run top to bottom, so a downward drag gives a negative dy and adds rows; a
                 // rightward drag gives a positive dx and adds columns.
-                var newWidths = StretchPoints(list_pconts, (int)(list_pconts[0].Count + dx), (int)(list_pconts.Count - dy));
+                var newWidths = StretchPoints(holeRows, (int)(holeRows[0].Count + dx), (int)(holeRows.Count - dy));
                 for (int i = 0; i < newWidths.Count; i++)
                 {
                     for (int j = 0; j < newWidths[i].Count; j++)
@@ -111,14 +111,14 @@ namespace MELROLOR.ImageScalc
                         tr.CurrentSpace.AddEntity(copy);
                     }
                 }
-                for (int i = 0; i < list_pconts.Count; i++)
+                for (int i = 0; i < holeRows.Count; i++)
                 {
-                    for (int j = 0; j < list_pconts[i].Count; j++)
+                    for (int j = 0; j < holeRows[i].Count; j++)
                     {
                         // Grid entries with zero width are not erased; every other source hole is
                         // replaced by the new pattern.
-                        if (list_pconts[i][j].size[0] != 0)
-                            tr.GetObject<Entity>(list_pconts[i][j].cuId, OpenMode.ForWrite).Erase();
+                        if (holeRows[i][j].size[0] != 0)
+                            tr.GetObject<Entity>(holeRows[i][j].cuId, OpenMode.ForWrite).Erase();
                     }
                 }
             }

@@ -65,8 +65,8 @@ namespace MELROLOR.HoleSpaceing
                             Env.Database.Orthomode = true;
                         }
                         //选取要调整的孔
-                        PromptSelectionOptions promptOpSetVertices = new PromptSelectionOptions();
-                        promptOpSetVertices.MessageForAdding = "\n请选择需要调整间距的孔";
+                        PromptSelectionOptions selectOpts = new PromptSelectionOptions();
+                        selectOpts.MessageForAdding = "\n请选择需要调整间距的孔";
                         SelectionFilter selectionFilter = new SelectionFilter(new TypedValue[]
                         {
                             new TypedValue((int)DxfCode.Operator, "<or"),
@@ -76,7 +76,7 @@ namespace MELROLOR.HoleSpaceing
                             new TypedValue((int)DxfCode.Start, "ELLIPSE"),
                             new TypedValue((int)DxfCode.Operator, "or>"),
                         });
-                        PromptSelectionResult ptRSelection = Env.Editor.GetSelection(promptOpSetVertices, selectionFilter);
+                        PromptSelectionResult ptRSelection = Env.Editor.GetSelection(selectOpts, selectionFilter);
                         if (ptRSelection.Status != PromptStatus.OK)
                             return;
                         PromptPointResult getPoint = Env.Editor.GetPoint("选取拉伸基准点");
@@ -142,8 +142,8 @@ namespace MELROLOR.HoleSpaceing
                 else if (pKeyRes.StringResult == "h")
                 {
                     //选取要调整的孔
-                    PromptSelectionOptions promptOpSetVertices = new PromptSelectionOptions();
-                    promptOpSetVertices.MessageForAdding = "\n请选择要改变间距的孔";
+                    PromptSelectionOptions selectOpts = new PromptSelectionOptions();
+                    selectOpts.MessageForAdding = "\n请选择要改变间距的孔";
                     SelectionFilter selectionFilter = new SelectionFilter(new TypedValue[]
                     {
                             new TypedValue((int)DxfCode.Operator, "<or"),
@@ -153,7 +153,7 @@ namespace MELROLOR.HoleSpaceing
                             new TypedValue((int)DxfCode.Start, "ELLIPSE"),
                             new TypedValue((int)DxfCode.Operator, "or>"),
                     });
-                    PromptSelectionResult ptRSelection = Env.Editor.GetSelection(promptOpSetVertices, selectionFilter);
+                    PromptSelectionResult ptRSelection = Env.Editor.GetSelection(selectOpts, selectionFilter);
                     if (ptRSelection.Status != PromptStatus.OK)
                         return;
                     Env.Editor.WriteMessage("\n开始测量原始孔间距，计算孔1和孔2之间距离");
@@ -204,8 +204,8 @@ namespace MELROLOR.HoleSpaceing
             List<PointParameter> points = new List<PointParameter>();
             List<List<PointParameter>> divideList = new List<List<PointParameter>>();
             //选取要调整的孔
-            PromptSelectionOptions promptOpSetVertices = new PromptSelectionOptions();
-            promptOpSetVertices.MessageForAdding = "\n请选择需要调整间距的孔";
+            PromptSelectionOptions selectOpts = new PromptSelectionOptions();
+            selectOpts.MessageForAdding = "\n请选择需要调整间距的孔";
             SelectionFilter selectionFilter = new SelectionFilter(new TypedValue[]
             {
                     new TypedValue((int)DxfCode.Operator, "<or"),
@@ -215,7 +215,7 @@ namespace MELROLOR.HoleSpaceing
                     new TypedValue((int)DxfCode.Start, "ELLIPSE"),
                     new TypedValue((int)DxfCode.Operator, "or>"),
             });
-            PromptSelectionResult ptRSelection = Env.Editor.GetSelection(promptOpSetVertices, selectionFilter);
+            PromptSelectionResult ptRSelection = Env.Editor.GetSelection(selectOpts, selectionFilter);
             //退出
             if (ptRSelection.Status != PromptStatus.OK)
                 return;

@@ -34,10 +34,10 @@ namespace MELROLOR.BoardSplit
             Tolerance tolerance = Tolerance.Global;
             Tolerance.Global = new Tolerance(0.01, 0.01);
             // 获取所有需要切图的曲线
-            PromptSelectionOptions selOpts = new PromptSelectionOptions();
+            PromptSelectionOptions selectOpts = new PromptSelectionOptions();
             SelectionFilter filter = new SelectionFilter(new TypedValue[] { new TypedValue((int)DxfCode.Start, "*line,arc,circle") });
-            selOpts.MessageForAdding = "请选择曲线";
-            PromptSelectionResult entitySet = Env.Editor.GetSelection(selOpts, filter);
+            selectOpts.MessageForAdding = "请选择曲线";
+            PromptSelectionResult entitySet = Env.Editor.GetSelection(selectOpts, filter);
 
             List<PointProperty> LArc = new List<PointProperty>(); //创建点属性列表
             List<Polyline> pLineTotal = new List<Polyline>();  //创建pLine包，存储曲线
